@@ -1,0 +1,23 @@
+// Sentinel Client
+
+using System;
+using System.Collections;           // Better get hold of Hashtable class
+using System.Windows.Forms;
+using System.Security.Cryptography;
+
+
+namespace Sentinel
+{
+	class SentinelClient
+	{
+		/// <summary>
+		/// Windows Forms and shell calls such as the mailto start need a single-threaded apartment.
+		/// </summary>
+		[STAThread]
+		static void Main(string[] args)
+		{
+			Application.Run(new SentinelApplicationContext());
+		}
+
+	} // class SentinelClient
+} // Namespace

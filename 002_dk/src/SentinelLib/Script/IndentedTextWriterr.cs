@@ -1,0 +1,9 @@
+namespace SentinelLib.Script
+{
+    /// <summary>
+    /// An empty placeholder type.
+    /// </summary>
+    class IndentedTextWriterr
+    {
+    }
+}

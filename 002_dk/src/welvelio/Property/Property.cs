@@ -1,0 +1,51 @@
+using System;
+using Sentinel.Config.Base;
+using Sentinel;
+using dk.welvelio.Log;
+namespace dk.welvelio.Property
+{
+    public class Property<T> : IProperty<T>, IProperty
+    {
+        public string Name { get; private set; }
+        public string Key   { get; private set; }
+        public T Default { get; private set; }
+        public Type Type { get { return typeof(T); } }
+
+        protected virtual string ConvertToString(T t)
+        {
+            // Convert.ChangeType needs T to implement IConvertible, or it throws.
+            return (string)Convert.ChangeType(t, typeof(string));
+        }
+
+        protected virtual T ConvertFromString(string str)
+        {
+            return (T)Convert.ChangeType(str, typeof(T));
+        }
+
+        public T Value
+        {
+            get
+            {
+                // Any read or conversion error gives Default.
+                try
+                {
+                    String str = Props.GetStr(this.Name, this.Key, null);
+                    if (str == null)
+                        return Default;
+                    return this.ConvertFromString(str);
+                }
+                catch (Exception)
+                {
+                }
+                return Default;
+            }
+        }
+
+        public object GetValue()
+        {
+            return Value;
+        }
+
+        
+    }
+}
