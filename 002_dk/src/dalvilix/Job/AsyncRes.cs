@@ -2,8 +2,6 @@ using System;
 
 namespace dk.dalvilix.Job
 {
-	public delegate void AsyncResEventHandler<T>(IAsyncRes<T> asyncRes, T result, Exception error);
-
 	/// <summary>
 	/// One-shot result. The producer sets it once, and readers either block on Result or subscribe
 	/// to finished.

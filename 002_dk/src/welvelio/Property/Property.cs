@@ -1,5 +1,4 @@
 using System;
-using Sentinel.Config.Base;
 using Sentinel;
 using dk.welvelio.Log;
 namespace dk.welvelio.Property
@@ -10,6 +9,14 @@ namespace dk.welvelio.Property
         public string Key   { get; private set; }
         public T Default { get; private set; }
         public Type Type { get { return typeof(T); } }
+        Type IProperty<T>.Default { get { return typeof(T); } }
+
+        public Property(string name, string key, T def)
+        {
+            Name = name;
+            Key = key;
+            Default = def;
+        }
 
         protected virtual string ConvertToString(T t)
         {
@@ -39,11 +46,20 @@ namespace dk.welvelio.Property
                 }
                 return Default;
             }
+            set
+            {
+                Props.Add(this.Name, this.Key, this.ConvertToString(value));
+            }
         }
 
         public object GetValue()
         {
             return Value;
+        }
+
+        public void SetValue(object value)
+        {
+            Value = (T)value;
         }
 
         

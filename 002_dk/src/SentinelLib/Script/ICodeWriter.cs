@@ -1,0 +1,9 @@
+namespace SentinelLib.Script
+{
+    /// <summary>
+    /// Marks a writer of script code.
+    /// </summary>
+    interface ICodeWriter
+    {
+    }
+}
