@@ -2,8 +2,6 @@ using System;
 
 using System.Windows.Forms;
 
-using StatusCoder;
-using Updater;
 using dk.welvelio.Communication;
 using dk.welvelio.Sockets.Remoting;
 

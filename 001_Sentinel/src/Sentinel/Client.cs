@@ -27,7 +27,6 @@ using SentinelLib.ToolPanel;
 using dk.dalvilix.Popup;
 using dk.dalvilix.Job;
 using dk.dalvilix.Util;
-using Sentinel.PseudoSentinel;
 using dk.dalvilix.Script.XmlScript;
 using dk.dalvilix.sentinel.Models.SentinelSchema;
 using dk.dalvilix.sentinel.Models.SentinelSchema.Runtime;
@@ -98,6 +97,16 @@ namespace Sentinel
         private ThreadSafeBool ShouldStop = new ThreadSafeBool(false);
 
         internal enum ServerJobPriority :int { Low=0, High=1 }
+        /// <summary>
+        /// What checkClientStatus returns; the values are Constants' com and checkCom codes.
+        /// </summary>
+        public enum ClientConnectionCheck { ALL_IS_WELL_BROKEN_PIPE = Constants.comError, PING_NOT_OK = Constants.ComErrorNotReg, PAUSED = Constants.comConnecting, ALL_IS_WELL_OK_FILE = Constants.checkComOk, SERVICE_NOT_RUNNING = Constants.checkComWarning, ALL_IS_WELL_TURNED_OFF = Constants.checkComTurnedOff }
+        /// <summary>
+        /// ReConnectToServer gives checkComChecking after a new registration, after which the update check runs again.
+        /// </summary>
+        public enum ErrorCodes { NEW_SENTINEL_AVAILABLE = Constants.checkComChecking }
+        private delegate int ReplyDelegate(String reply);
+        private delegate IAsyncRes<Int32> IndsaetPostDelegate(String ClientIdentifier, String lokalid, String ydernr, String initialer, Boolean udgaaende, Boolean fraFil, Boolean paaServer, Boolean sletEfterImport, String postEllerFilNavn);
         private const AdminContext defaultAdminContext = AdminContext.ventende;
         private static String LocalMachineProps = "localmachine";
         private static String LocalProps = "local";
@@ -912,9 +921,6 @@ namespace Sentinel
                                                                
                             }
                         }
-
-                        serverJobs.AllDone.WaitOne();
-                        serverJobs.Dispose();
 
                         GuiJobs.Enabled = false;
                         toolPanel.Dispose();
@@ -3172,38 +3178,6 @@ namespace Sentinel
             rlsipostCommand<Object>(updateCommand.DocumentElement.OuterXml); 
         }
 
-
-        /* PseudoSentinel */
-        private Int32 StartPseudoServer(String serverIpAddr, Int32 serverport)
-        {
-            Int32 retur = 1;
-
-            PseudoServer pseudoServer=PseudoServer.getInstance();
-            pseudoServer.Initialize( serverIpAddr, serverport );
-            pseudoServer.Start();
-            if( pseudoServer.hasError() )
-            {
-                Logs.doTryLog( "Klient: SocketCommunicationClient error: "+pseudoServer.getError(), LogSeverity.Error );                
-            }
-            else
-            {
-                retur = 0;
-                Logs.doTryLog( "Klient: SocketCommunicationClient startet. Forbinder til ipAdresse "+serverIpAddr, LogSeverity.Information );                
-            }
-            return retur;
-
-        }
-
-        private void StopPseudoServer()
-        {
-            try
-            {
-                PseudoServer.getInstance().Stop();
-            }
-            catch (Exception)
-            {
-            }
-        }
 
         /*************** metoder til at teste forbindelse til serveren ******/
         public void checkConnectionToServer(System.Timers.Timer aTimer)

@@ -11,7 +11,6 @@ using SentinelLib.Messages;
 using dk.dalvilix.GUI;
 using dk.dalvilix.Util;
 using System.Drawing;
-using NetFwTypeLib;
 using Client.Properties;
 
 namespace Sentinel
@@ -160,7 +159,7 @@ namespace Sentinel
 									singleton.PraksisSamtykkeTabPage;
 								singleton.ActiveControl = singleton.SamtykkeAgreedCheckBox;
 							}
-							else if (singleton.adminContext == AdminContext.opstart)
+							else if (singleton.adminContext == AdminContext.ventende)
 							{
 								singleton.ClientAdministrationTabControl.SelectedTab =
 									singleton.VentendeProjekterTabPage;
@@ -431,13 +430,13 @@ namespace Sentinel
 
 		private void UpdateInfoSliderPanels(bool visible)
 		{
-			this.showSliderInfoPanels = visible;
+			showSliderInfoPanels = visible;
 			UpdateInfoSliderPanels();
 		}
 
 		private void SwitchInfoSliderPanels()
 		{
-			this.showSliderInfoPanels = !this.showSliderInfoPanels;
+			showSliderInfoPanels = !showSliderInfoPanels;
 			UpdateInfoSliderPanels();
 		}
 

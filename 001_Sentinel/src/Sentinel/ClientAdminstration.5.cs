@@ -11,25 +11,15 @@ namespace Sentinel
   using System.Windows.Forms;
 
   using dk.dalvilix.Forms.Components;
-  using dk.dalvilix.Forms;
   using dk.dalvilix.MessageBoxs;
   using dk.dalvilix.Popup;
   using dk.dalvilix.Status;
-  using dk.dalvilix.Status.Dialogs;
   using dk.dalvilix.GUI;
-  using dk.dalvilix.Logging;
   using dk.dalvilix.Job;
-  using dk.dalvilix.Settings;
   using dk.dalvilix.Util;
   using dk.welvelio.Property;
   using DALVILIX.Common.Services;
-  using dk.dalvilix.sentinel.Models;
   using dk.dalvilix.sentinel.Models.SentinelSchema;
-  using dk.dalvilix.sentinel.ClientCommon.ReportObjects;
-  using dk.dalvilix.Report.Excel;
-  using dk.dalvilix.SentinelTcpModels;
-  using dk.dalvilix.Busy;
-  using dk.dalvilix.sentinel.Models.Components;
 
   public class Chars
 	{
