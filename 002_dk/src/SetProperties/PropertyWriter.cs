@@ -6,9 +6,7 @@ using System.IO;
 using System.Threading;
 using Microsoft.Win32;
 
-using Security;
 using dk.welvelio.Log;
-using dk.welvelio.Util;
 using dk.dalvilix.Util;
 
 
