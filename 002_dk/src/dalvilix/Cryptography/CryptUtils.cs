@@ -62,5 +62,18 @@ namespace dk.dalvilix.Cryptography
 				return aes.CreateDecryptor().TransformFinalBlock(data, iv.Length, data.Length - iv.Length);
 			}
 		}
+
+		/// <summary>
+		/// Script Encrypt/Decrypt: AES over the InitCryptUtils key, as Base64 text.
+		/// </summary>
+		public static string DALVILIX_AES_encrypt(string value)
+		{
+			return Convert.ToBase64String(Crypt(Encoding.UTF8.GetBytes(value), CryptAction.Encrypt));
+		}
+
+		public static string DALVILIX_AES_decrypt(string value)
+		{
+			return Encoding.UTF8.GetString(Crypt(Convert.FromBase64String(value), CryptAction.Decrypt));
+		}
 	}
 }

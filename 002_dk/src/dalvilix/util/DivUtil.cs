@@ -12,5 +12,13 @@ namespace dk.dalvilix.Util
 			T result;
 			return Enum.TryParse(value, ignoreCase, out result) ? result : def;
 		}
+
+		/// <summary>
+		/// Accepts both ',' and '.' as the decimal separator, whatever the current culture.
+		/// </summary>
+		public static float FloatParse(this string s)
+		{
+			return float.Parse(s.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture);
+		}
 	}
 }

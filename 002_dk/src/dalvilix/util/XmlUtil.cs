@@ -4,7 +4,7 @@ using System.Xml;
 
 namespace dk.dalvilix.Util
 {
-	public static class XmlUtil
+	public static partial class XmlUtil
 	{
 		/// <summary>
 		/// Indented XML text; the declaration, if the document has one, says UTF-8.

@@ -67,12 +67,12 @@ namespace dk.dalvilix.Script.XmlScript
 		}
 		
 		/// <summary>
-		/// Each evaluation builds a fresh wrapper bound to the context given here, so the handler
-		/// runs its statements in that context.
+		/// The first evaluation builds the wrapper bound to the context given then, and later ones
+		/// give the same delegate, so a handler added through one can be removed through another.
 		/// </summary>
+		private XInstanceEventHandler xinsteventh;
 		private Delegate GetEventHandler(IDictionary context)
 		{
-			XInstanceEventHandler xinsteventh = null;
 			if (xinsteventh == null)
 				 xinsteventh = new XInstanceEventHandler(context,this);
 			return xinsteventh.GetEventHandler();
@@ -107,7 +107,7 @@ namespace dk.dalvilix.Script.XmlScript
 	    }
 	    private void initDelegate()
 	    {
-	        theDel = GetGDelegate(ei);
+	        theDel = ei == null ? null : GetGDelegate(ei);
 	    }
 	    private MethodInfo GetGenEventHandlerMethod<T>()
 	       where T : EventArgs
@@ -128,8 +128,8 @@ namespace dk.dalvilix.Script.XmlScript
 	                                         .ToArray();
 	        MethodInfo invokeMethod = this.GetType().GetMethod("theEventHandler", typeParams);
 	
-	        Delegate del = Delegate.CreateDelegate(EvHandlerType, this, invokeMethod);
-	        return del;
+	        // A delegate type not shaped (object, EventArgs) gets none; its handlers are attached directly.
+	        return invokeMethod == null ? null : Delegate.CreateDelegate(EvHandlerType, this, invokeMethod);
 	    }
 	
 	    /// <summary>

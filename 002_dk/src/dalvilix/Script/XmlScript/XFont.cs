@@ -53,7 +53,7 @@ namespace dk.dalvilix.Script.XmlScript
 		{
 			// The size written out is in points while the unit written out is the font's own unit,
 			// so a non-point font reads back at a different size.
-			yield return Value.FontFamily.Name + "," + Value.SizeInPoints + "," + Value.Style + "," + Value.Unit;
+			yield return Value.FontFamily.Name + "," + Value.SizeInPoints.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + Value.Style + "," + Value.Unit;
 		}
 	}
 }

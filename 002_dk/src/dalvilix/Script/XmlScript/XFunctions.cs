@@ -418,23 +418,24 @@ namespace dk.dalvilix.Script.XmlScript
             // each item.
             string itemnm = (string)itemname.Get(context);
             object l = list.Get(context);
-            IEnumerable ie = null;
+            IEnumerator ie = null;
             if (l is IEnumerable)
             {
-                ie = (IEnumerable)l;
+                ie = ((IEnumerable)l).GetEnumerator();
             }
             else
             {
                 // Fallback for values that expose GetEnumerator without implementing IEnumerable;
-                // the result of that call is cast to IEnumerable, so it must itself be enumerable.
+                // the result of that call is used as the IEnumerator.
                 System.Reflection.MethodBase mi = this.getMethod(l, "GetEnumerator", null);
                 if (mi != null)
-                    ie = (IEnumerable)mi.Invoke(l,null);
+                    ie = (IEnumerator)mi.Invoke(l,null);
             }
                 // Throws NullReferenceException when the list value is neither IEnumerable nor has
                 // a GetEnumerator method, since ie stays null.
-                foreach (object loopitem in ie)
+                while (ie.MoveNext())
                 {
+                    object loopitem = ie.Current;
                     // The loop variable is written straight into the shared context, so it
                     // overwrites any existing entry of that name and stays set to the last item
                     // after the loop ends.
@@ -594,12 +595,13 @@ namespace dk.dalvilix.Script.XmlScript
             w.Write("not implementet");
         }
         /// <summary>
-        /// Both names refer to this function and are used exactly as written.
+        /// All three names refer to this function; the misspelt Exponentation is kept as well.
         /// </summary>
         protected override IEnumerable<string> GetNames()
         {
             yield return "Exp";
             yield return "Exponentation";
+            yield return "Exponentiation";
         }
     }
 
