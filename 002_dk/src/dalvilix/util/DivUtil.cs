@@ -12,5 +12,14 @@ namespace dk.dalvilix.Util
 			T result;
 			return Enum.TryParse(value, ignoreCase, out result) ? result : def;
 		}
+
+		/// <summary>
+		/// Major.Minor.Build of the program (the entry assembly), not of dk.dll.
+		/// </summary>
+		public static Version getAssembly3Version()
+		{
+			Version v = (System.Reflection.Assembly.GetEntryAssembly() ?? System.Reflection.Assembly.GetExecutingAssembly()).GetName().Version;
+			return new Version(v.Major, v.Minor, Math.Max(0, v.Build));
+		}
 	}
 }

@@ -127,7 +127,8 @@ namespace dk.dalvilix.Util
 			// rather than passing null on.
 			XmlElement elm = ns == null ? doc.CreateElement(name) : doc.CreateElement(name,ns);
 
-			if (elm != null)
+			// Mono gives an element an empty text child for InnerText = null, so null is not set.
+			if (elm != null && value != null)
 				elm.InnerText = value;
 
 			// The element comes from the parent's own document, so a plain AppendChild is enough

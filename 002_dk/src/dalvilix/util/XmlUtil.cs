@@ -4,7 +4,7 @@ using System.Xml;
 
 namespace dk.dalvilix.Util
 {
-	public static class XmlUtil
+	public static partial class XmlUtil
 	{
 		/// <summary>
 		/// Indented XML text; the declaration, if the document has one, says UTF-8.
@@ -19,6 +19,34 @@ namespace dk.dalvilix.Util
 				}
 				return Encoding.UTF8.GetString(ms.ToArray());
 			}
+		}
+
+		/// <summary>
+		/// The text at xpath as T (see ComUtil for the formats); def when it is missing, empty or
+		/// unreadable.
+		/// </summary>
+		public static T Value<T>(this XmlNode n, string xpath, T def, object ctx = null)
+		{
+			return ComUtil.Parse(Value(n, xpath), def);
+		}
+
+		/// <summary>
+		/// The text at xpath; null when it is missing.
+		/// </summary>
+		public static string Value(XmlNode n, string xpath)
+		{
+			XmlNode v = Node(n, xpath);
+			return v == null ? null : v.InnerText;
+		}
+
+		public static XmlNode Node(XmlNode n, string xpath)
+		{
+			return n == null ? null : n.SelectSingleNode(xpath);
+		}
+
+		public static XmlNodeList Nodes(this XmlNode n, string xpath)
+		{
+			return n.SelectNodes(xpath);
 		}
 	}
 }
