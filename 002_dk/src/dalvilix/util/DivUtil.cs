@@ -20,5 +20,14 @@ namespace dk.dalvilix.Util
 		{
 			return float.Parse(s.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture);
 		}
+
+		/// <summary>
+		/// Major.Minor.Build of the program (the entry assembly), not of dk.dll.
+		/// </summary>
+		public static Version getAssembly3Version()
+		{
+			Version v = (System.Reflection.Assembly.GetEntryAssembly() ?? System.Reflection.Assembly.GetExecutingAssembly()).GetName().Version;
+			return new Version(v.Major, v.Minor, Math.Max(0, v.Build));
+		}
 	}
 }
