@@ -11,4 +11,15 @@ test: build
 	python3 -c "import xml.etree.ElementTree as E; a = E.parse('$(RESULTS)').getroot().find('assembly'); print(a.get('passed') + ' passed, ' + a.get('failed') + ' failed')"; \
 	exit $$rc
 
-.PHONY: build test
+CLIENT_DIR = 001_Sentinel/bin/Debug/net48
+
+# The local server stand-in on 127.0.0.1 (port 9051 unless PORT is given); XML typed on its input goes to the clients.
+server: build
+	mono stubs/LocalServer/bin/Debug/net48/LocalServer.exe $(PORT)
+
+# The tray client; stubs/Client.properties is its settings file unless one is already beside the exe.
+client: build
+	cp -n stubs/Client.properties $(CLIENT_DIR)/
+	cd $(CLIENT_DIR) && if [ -n "$$DISPLAY" ]; then mono Client.exe; else xvfb-run -a mono Client.exe; fi
+
+.PHONY: build test server client
