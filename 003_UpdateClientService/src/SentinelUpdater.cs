@@ -161,6 +161,8 @@ namespace UpdateClientService
 				
 					// Find newly downloaded zipfile
 					string tempFilename1 = getNewlyDownloadedClientZip(dirTemp);
+					if (tempFilename1 == null)
+						return;	// status 21/22 is set
 				
 					// Calculate new zipfile destination (without "_tmp")
 					string tempFilename2 = Path.Combine(destRootDir, Path.GetFileName(tempFilename1));
