@@ -344,7 +344,7 @@ namespace dk.welvelio.Property
             RegistryKey returnValue = null;
             // The explicit 32-bit or 64-bit view is used only on a 64-bit OS. Any failure there
             // falls back to the default view.
-            if (options != RegPropOptions.preferDefault && Sentinel.EnvironmentEx.Is64BitOperatingSystem)
+            if (options != RegPropOptions.preferDefault && global::Sentinel.EnvironmentEx.Is64BitOperatingSystem)
             {
                 try
                 {
@@ -374,7 +374,7 @@ namespace dk.welvelio.Property
         private static RegistryKey CreateSubKey(RegistryKey rootRegistryKey, String registryKeyName, RegPropOptions options)
         {
             RegistryKey returnValue = null;
-            if (options != RegPropOptions.preferDefault && Sentinel.EnvironmentEx.Is64BitOperatingSystem)
+            if (options != RegPropOptions.preferDefault && global::Sentinel.EnvironmentEx.Is64BitOperatingSystem)
             {
                 try
                 {
