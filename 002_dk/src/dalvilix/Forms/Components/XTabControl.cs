@@ -1,0 +1,8 @@
+using System.Windows.Forms;
+
+namespace dk.dalvilix.Forms.Components
+{
+	public class XTabControl : TabControl
+	{
+	}
+}
