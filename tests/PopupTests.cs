@@ -10,6 +10,10 @@ using dk.dalvilix.Popup;
 using dk.dalvilix.Status;
 using Xunit;
 
+// Mono's libgdiplus crashes when forms are built on several threads at once, so no two test
+// classes run in parallel.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Sentinel.Tests
 {
     public class PopupTests
