@@ -7,6 +7,9 @@ using dk.welvelio.Log;
 using dk.welvelio.Property;
 using Xunit;
 
+// Settings stores are process-wide and libgdiplus crashes when forms are built on two threads at once: no test runs beside another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Sentinel.Tests
 {
     public class DkCoreTests
