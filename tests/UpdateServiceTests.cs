@@ -7,9 +7,6 @@ using ICSharpCode.SharpZipLib.Zip;
 using UpdateClientService;
 using Xunit;
 
-// Props and FileProperties are process-wide: no test runs beside another.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace Sentinel.Tests
 {
     public class UpdateServiceTests : IDisposable

@@ -136,7 +136,7 @@ namespace dk.welvelio.Property
         }
 
 
-        public static IAsyncRes<string> GetStringAsync(string name, object key, string def)
+        public static IAsyncRes<string> GetStringAsync(string name, object key, string def = null)
         {
             return Props.Invokable.AsyncExec<string>(() => { return Props.GetStr(name, key, def); }, false);
         }
