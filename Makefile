@@ -11,4 +11,10 @@ test: build
 	python3 -c "import xml.etree.ElementTree as E; a = E.parse('$(RESULTS)').getroot().find('assembly'); print(a.get('passed') + ' passed, ' + a.get('failed') + ' failed')"; \
 	exit $$rc
 
-.PHONY: build test
+# The report services stand-in on 127.0.0.1:$(REPORTS_PORT), serving the *.html reports in $(REPORTS_DIR)
+REPORTS_PORT = 8095
+REPORTS_DIR = Rapporter
+reports: build
+	mono stubs/ReportService/bin/Debug/net48/ReportService.exe $(REPORTS_PORT) $(REPORTS_DIR)
+
+.PHONY: build test reports

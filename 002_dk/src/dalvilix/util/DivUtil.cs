@@ -1,4 +1,9 @@
 using System;
+using System.Diagnostics;
+using System.Net;
+using dk.dalvilix.Cryptography;
+using dk.welvelio.Property;
+using Sentinel;
 
 namespace dk.dalvilix.Util
 {
@@ -28,6 +33,41 @@ namespace dk.dalvilix.Util
 		{
 			Version v = (System.Reflection.Assembly.GetEntryAssembly() ?? System.Reflection.Assembly.GetExecutingAssembly()).GetName().Version;
 			return new Version(v.Major, v.Minor, Math.Max(0, v.Build));
+		}
+
+		/// <summary>
+		/// Settings that replace the address sets' SessionIdServiceUrl and Direkte_linkServiceUrl.
+		/// </summary>
+		public const string SessionIdServiceUrlPropName = "SessionIdServiceUrl";
+		public const string Direkte_linkServiceUrlPropName = "Direkte_linkServiceUrl";
+
+		/// <summary>
+		/// A new session id from the session id service, as plain text.
+		/// </summary>
+		public static string GetSessionsId()
+		{
+			using(WebClient wc = new WebClient())
+			{
+				return wc.DownloadString(Props.GetAddress_ResetIfRequired(Constants.Address, SessionIdServiceUrlPropName, a => a.SessionIdServiceUrl));
+			}
+		}
+
+		/// <summary>
+		/// Opens the report in the browser through the direct-link service.
+		/// </summary>
+		public static void OpenDalviLixRapport(string dbid, string ydernr, string initialer, string cpr, string rapportNavn)
+		{
+			Process.Start(DalviLixRapportUrl(dbid, ydernr, initialer, cpr, rapportNavn));
+		}
+
+		/// <summary>
+		/// The direct link: the caller's details, a fresh session id and the report name in one
+		/// rapport token. With no report name the service answers with the report list.
+		/// </summary>
+		internal static string DalviLixRapportUrl(string dbid, string ydernr, string initialer, string cpr, string rapportNavn)
+		{
+			string token = CryptUtils.EncryptRapportToken(dbid, ydernr, initialer, "", GetSessionsId().Trim(), cpr, rapportNavn ?? "");
+			return Props.GetAddress_ResetIfRequired(Constants.Address, Direkte_linkServiceUrlPropName, a => a.Direkte_linkServiceUrl) + "?token=" + Uri.EscapeDataString(token);
 		}
 	}
 }
