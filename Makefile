@@ -22,4 +22,11 @@ client: build
 	cp -n stubs/Client.properties $(CLIENT_DIR)/
 	cd $(CLIENT_DIR) && if [ -n "$$DISPLAY" ]; then mono Client.exe; else xvfb-run -a mono Client.exe; fi
 
-.PHONY: build test server client
+
+# The report services stand-in on 127.0.0.1:$(REPORTS_PORT), serving the *.html reports in $(REPORTS_DIR)
+REPORTS_PORT = 8095
+REPORTS_DIR = Rapporter
+reports: build
+	mono stubs/ReportService/bin/Debug/net48/ReportService.exe $(REPORTS_PORT) $(REPORTS_DIR)
+
+.PHONY: build test server client reports
