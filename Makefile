@@ -7,7 +7,7 @@ build:
 	dotnet build Sentinel.slnx
 
 test: build
-	xvfb-run -a mono $(XUNIT) tests/bin/Debug/net48/Sentinel.Tests.dll -noshadow -xml $(RESULTS); rc=$$?; \
+	@xvfb-run -a mono $(XUNIT) tests/bin/Debug/net48/Sentinel.Tests.dll -noshadow -xml $(RESULTS); rc=$$?; \
 	python3 -c "import xml.etree.ElementTree as E; a = E.parse('$(RESULTS)').getroot().find('assembly'); print(a.get('passed') + ' passed, ' + a.get('failed') + ' failed')"; \
 	exit $$rc
 

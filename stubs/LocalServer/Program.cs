@@ -18,7 +18,7 @@ using dk.welvelio.Property;
 
 namespace LocalServer
 {
-    public class ServerInterface : MarshalByRefObject, IServerInterface
+    public partial class ServerInterface : MarshalByRefObject, IServerInterface
     {
         readonly Dictionary<string, AsyncReply> clients = new Dictionary<string, AsyncReply>();
 
