@@ -14,14 +14,20 @@ test: build
 CLIENT_DIR = 001_Sentinel/bin/Debug/net48
 
 # The local server stand-in on 127.0.0.1 (port 9051 unless PORT is given); XML typed on its input goes to the clients.
+# With YDERNUMRE it also answers the client's search on 127.0.0.1:9052 with its port and those ydernumre.
 server: build
-	mono stubs/LocalServer/bin/Debug/net48/LocalServer.exe $(PORT)
+	mono stubs/LocalServer/bin/Debug/net48/LocalServer.exe $(or $(PORT),9051) $(YDERNUMRE)
 
 # The tray client; stubs/Client.properties is its settings file unless one is already beside the exe.
 client: build
 	cp -n stubs/Client.properties $(CLIENT_DIR)/
 	cd $(CLIENT_DIR) && if [ -n "$$DISPLAY" ]; then mono Client.exe; else xvfb-run -a mono Client.exe; fi
 
+# The tray client with an empty LocalServerHost (new settings each time): it searches 127.0.0.1:9052 for its
+# server, choosing by UsedYdernr $(YDERNR).
+find-client: build
+	printf '<Properties><Property><Key>ClientPort</Key><Value>$(or $(CLIENT_PORT),9050)</Value></Property><Property><Key>DiscoveryAddress</Key><Value>127.0.0.1</Value></Property><Property><Key>UsedYdernr</Key><Value>$(YDERNR)</Value></Property></Properties>' > $(CLIENT_DIR)/Client.properties
+	$(MAKE) client
 
 # The report services stand-in on 127.0.0.1:$(REPORTS_PORT), serving the *.html reports in $(REPORTS_DIR)
 REPORTS_PORT = 8095
@@ -29,4 +35,4 @@ REPORTS_DIR = Rapporter
 reports: build
 	mono stubs/ReportService/bin/Debug/net48/ReportService.exe $(REPORTS_PORT) $(REPORTS_DIR)
 
-.PHONY: build test server client reports
+.PHONY: build test server client find-client reports

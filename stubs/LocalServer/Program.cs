@@ -1,7 +1,8 @@
 // Stand-in for the clinic's local Sentinel server, which is not part of this repository and is not
 // rebuilt here. It serves dk.dll's IServerInterface over HTTP remoting on 127.0.0.1, prints every
 // command it gets, answers what the client needs to start and stay connected, and pushes each line
-// of XML typed on its standard input to the registered clients.
+// of XML typed on its standard input to the registered clients. Given ydernumre after the port, it answers
+// the client's search for its server (Discovery.cs).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -92,6 +93,7 @@ namespace LocalServer
             ServerInterface server = new ServerInterface();
             RemotingServices.Marshal(server, "ServerInterface");
             Console.WriteLine("SentinelLocalServer listening on 127.0.0.1:" + port);
+            if (args.Length > 1) Discovery.Start(port, args[1]);
             string line;
             while ((line = Console.ReadLine()) != null)
                 if (line.Trim().Length > 0) server.PushToAll(line);

@@ -247,8 +247,9 @@ namespace Sentinel  {
         }
 
         private void CancelButton_Click(object sender, EventArgs e) {
-            // Cancel ends the whole application, not just this dialog.
-            System.Windows.Forms.Application.Exit();
+            // Cancel ends the whole application, not just this dialog, the way the tray's Afslut does (a bare
+            // Application.Exit is refused by the client's visible invoke form).
+            client.gui_lukSentinel("", false);
         }
     }
 }
