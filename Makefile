@@ -22,6 +22,10 @@ client: build
 	cp -n stubs/Client.properties $(CLIENT_DIR)/
 	cd $(CLIENT_DIR) && if [ -n "$$DISPLAY" ]; then mono Client.exe; else xvfb-run -a mono Client.exe; fi
 
+# The journal system stand-in: calls one JournalInterface member of the running client, e.g.
+# make journal ARGS='indsaetDiagnose "" L1 12345 AB 0101011234 T90 Sukkersyge'
+journal: build
+	mono stubs/Journal/bin/Debug/net48/Journal.exe $(ARGS)
 
 # The report services stand-in on 127.0.0.1:$(REPORTS_PORT), serving the *.html reports in $(REPORTS_DIR)
 REPORTS_PORT = 8095
@@ -29,4 +33,4 @@ REPORTS_DIR = Rapporter
 reports: build
 	mono stubs/ReportService/bin/Debug/net48/ReportService.exe $(REPORTS_PORT) $(REPORTS_DIR)
 
-.PHONY: build test server client reports
+.PHONY: build test server client reports journal

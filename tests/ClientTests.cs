@@ -13,6 +13,7 @@ namespace Sentinel.Tests
     /// <summary>
     /// Client.exe as a user starts it, against the local server stand-in, both as processes.
     /// </summary>
+    [Collection("Client.exe")]
     public class ClientTests : IDisposable
     {
         const int ServerPort = 9151, ClientPort = 9150;

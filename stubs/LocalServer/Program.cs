@@ -44,6 +44,7 @@ namespace LocalServer
         public object postCommand(AsyncReply sender, string payload)
         {
             XmlElement command = Read(sender, payload);
+            Journal(sender, command);
             if (command.Name == "KeepAlive")
                 Push(sender, "<KeepAlive><Status>10</Status></KeepAlive>");
             return 0;
@@ -94,7 +95,8 @@ namespace LocalServer
             Console.WriteLine("SentinelLocalServer listening on 127.0.0.1:" + port);
             string line;
             while ((line = Console.ReadLine()) != null)
-                if (line.Trim().Length > 0) server.PushToAll(line);
+                if (line.StartsWith("rows ")) server.PrintRows(line.Substring(5).Trim());
+                else if (line.Trim().Length > 0) server.PushToAll(line);
             System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
         }
     }

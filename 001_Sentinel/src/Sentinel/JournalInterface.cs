@@ -135,7 +135,7 @@ namespace Sentinel
 
 		public int medicinOpdateret(String ClientIdentifier, String ydernr, String initialer, String egenlaegeydernr, String egenlaegeinitialer, String cpr)
 		{
-			return Client.getInstance().medicinOpdateret(ClientIdentifier, ydernr, egenlaegeydernr, egenlaegeinitialer, initialer, cpr);
+			return Client.getInstance().medicinOpdateret(ClientIdentifier, ydernr, initialer, egenlaegeydernr, egenlaegeinitialer, cpr);
 		}
 
 		public int lukkerJournal(String ClientIdentifier, String ydernr, String initialer, String egenlaegeydernr, String egenlaegeinitialer, String cpr)

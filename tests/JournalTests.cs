@@ -1,0 +1,168 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Http;
+using System.Threading;
+using Xunit;
+
+namespace Sentinel.Tests
+{
+    /// <summary>
+    /// The local server stand-in and Client.exe as processes, started once for the class.
+    /// </summary>
+    public class JournalFixture : IDisposable
+    {
+        const int ServerPort = 9273, ClientPort = 9272;
+        static readonly string dir = AppDomain.CurrentDomain.BaseDirectory;
+        public readonly Process Server, Client;
+        public readonly List<string> Lines = new List<string>();
+        public readonly ISentinelInterfaceInternal Journal;
+
+        public JournalFixture()
+        {
+            Server = Start("LocalServer.exe", ServerPort.ToString());
+            Server.OutputDataReceived += (s, e) => { if (e.Data != null) lock (Lines) Lines.Add(e.Data); };
+            Server.BeginOutputReadLine();
+            File.WriteAllText(Path.Combine(dir, "Client.properties"), "<?xml version=\"1.0\" encoding=\"utf-8\"?><Properties>"
+                + "<Property><Key>LocalServerHost</Key><Value>127.0.0.1</Value></Property>"
+                + "<Property><Key>LocalServerPort</Key><Value>" + ServerPort + "</Value></Property>"
+                + "<Property><Key>ClientPort</Key><Value>" + ClientPort + "</Value></Property></Properties>");
+            Client = Start("Client.exe", "");
+            WaitFor(() => Count("<KeepAlive>") >= 1, 40);
+            if (ChannelServices.GetChannel("http client") == null)
+                ChannelServices.RegisterChannel(new HttpClientChannel(), false);
+            Journal = (ISentinelInterfaceInternal)Activator.GetObject(typeof(ISentinelInterfaceInternal),
+                "http://127.0.0.1:" + ClientPort + "/SentinelClient/JournalInterface");
+        }
+
+        static Process Start(string exe, string args)
+        {
+            return Process.Start(new ProcessStartInfo("mono", Path.Combine(dir, exe) + " " + args)
+                { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
+        }
+
+        /// <summary>The server's lines so far that contain text.</summary>
+        public string[] Printed(string text) { lock (Lines) return Lines.Where(l => l.Contains(text)).ToArray(); }
+
+        public int Count(string text) { return Printed(text).Length; }
+
+        /// <summary>The stand-in's rows of the table ("rows" typed on its input).</summary>
+        public string[] Rows(string table, int expected)
+        {
+            Server.StandardInput.WriteLine("rows " + table);
+            WaitFor(() => Count("row " + table + ":") >= expected, 10);
+            string[] rows = Printed("row " + table + ":");
+            lock (Lines) Lines.RemoveAll(l => l.StartsWith("row "));
+            return rows;
+        }
+
+        /// <summary>The names of the windows on the display (xwininfo).</summary>
+        public static string Windows()
+        {
+            Process p = Process.Start(new ProcessStartInfo("xwininfo", "-root -tree") { UseShellExecute = false, RedirectStandardOutput = true });
+            string text = p.StandardOutput.ReadToEnd();
+            p.WaitForExit();
+            return text;
+        }
+
+        public static void WaitFor(Func<bool> done, int seconds)
+        {
+            for (int i = 0; i < seconds * 10 && !done(); i++)
+                Thread.Sleep(100);
+            Assert.True(done());
+        }
+
+        public void Dispose()
+        {
+            foreach (Process p in new[] { Client, Server })
+                if (!p.HasExited) p.Kill();
+            File.Delete(Path.Combine(dir, "Client.properties"));
+        }
+    }
+
+    /// <summary>
+    /// The journal system's calls, through the client's JournalInterface over remoting as a journal makes them.
+    /// </summary>
+    [Collection("Client.exe")]
+    public class JournalTests : IClassFixture<JournalFixture>
+    {
+        readonly JournalFixture run;
+        readonly ISentinelInterfaceInternal journal;
+
+        public JournalTests(JournalFixture fixture)
+        {
+            run = fixture;
+            journal = fixture.Journal;
+        }
+
+        [Fact]
+        public void SystemLoginRefusesAWrongKeyAndNamesTheSystem()
+        {
+            Assert.Equal(1, journal.systemLogin("Medicare", "forkert-noegle"));
+            Assert.Equal(1, journal.systemLogin2("Medicare", "forkert-noegle", "7.1"));
+            JournalFixture.WaitFor(() => run.Count("<SystemName><name>Medicare</name><version>7.1</version>") == 1, 10);
+        }
+
+        [Fact]
+        public void RecordsAreStoredDeletesMarkThemAndTheStamdataBatchFillsThePatient()
+        {
+            Assert.Equal(0, journal.indsaetDiagnose("", "D1", "12345", "AB", "0101011234", "T90", "Sukkersyge"));
+            Assert.Equal(0, journal.indsaetDiagnose("", "D2", "12345", "AB", "0101011234", "R95", "KOL"));
+            Assert.Equal(0, journal.sletDiagnose("", "D1"));
+            Assert.Equal(0, journal.medicinOpdateret("", "12345", "AB", "54321", "CD", "0101011234"));
+            journal.startStamdata("", "12345");
+            journal.indsaetStamdata("", "12345", "0202021234", "Jens", "Hansen", "12345", "84");
+            journal.slutStamdata("", "12345");
+            JournalFixture.WaitFor(() => run.Count("<SlutStamdata>") == 1, 10);
+
+            string[] diagnoses = run.Rows("Diagnose", 2);
+            Assert.Equal(2, diagnoses.Length);
+            Assert.Contains(diagnoses, r => r.Contains("Slettet=1") && r.Contains("IcpcKode=T90"));
+            Assert.Contains(diagnoses, r => r.Contains("Slettet=0") && r.Contains("IcpcKode=R95"));
+            Assert.Contains("Initialer=AB EgenlaegeYdernr=54321 EgenlaegeInitialer=CD Cpr=0101011234 HaendelsesKode=medicinOpdateret", run.Rows("Haendelse", 1)[0]);
+            Assert.Contains(run.Rows("PatientPopulation", 2), r => r.Contains("Cpr=0202021234") && r.Contains("Fornavn=Jens"));
+            Assert.Equal(1, run.Count("<startStamdata><Version>12345</Version>"));
+        }
+
+        [Fact]
+        public void LoginShowsTheEnrolledProjectsToolForTheUser()
+        {
+            Assert.Equal(0, journal.logInd("", "12345", "AB"));
+            JournalFixture.WaitFor(() => JournalFixture.Windows().Contains("\"KOL-vaerktoej: 12345 AB"), 20);
+            Assert.DoesNotContain("Diabetes", JournalFixture.Windows());
+        }
+
+        [Fact]
+        public void AdministrerOpensTheGivenScreenOrForwardsForAnotherClient()
+        {
+            Assert.Equal(0, journal.administrer5("", "12345", "AB", "0101011234", "udfyldte"));
+            JournalFixture.WaitFor(() => run.Count("<GetProjectsForUpdate><ydernr>12345</ydernr>") == 1, 20);
+            Assert.Contains("\"Sentinel administration\"", JournalFixture.Windows());
+            Assert.Equal(0, journal.administrer5("PC02_1", "12345", "AB", "", "editering"));
+            JournalFixture.WaitFor(() => run.Count("<Adminstrer onbehalfof=\"PC02_1\">") == 1, 10);
+        }
+
+        [Fact]
+        public void HentDataAnswersTheProjectsOrAnError()
+        {
+            string projects = journal.hentData("", "", "12345", "AB", "", "", "", "Hent_Projekter", 20000);
+            Assert.Contains("<Tilmeldte><Projekt><Navn>KOL</Navn>", projects);
+            Assert.Contains("<IkkeTilmeldte><Projekt><Navn>Diabetes</Navn>", projects);
+            Assert.Contains("<Kode>30</Kode>", journal.hentData("", "", "12345", "AB", "", "", "", "Hent_Ukendt", 20000));
+            Assert.Contains("<Kode>20</Kode>", journal.hentAsynkResultat("", "", "ukendt-id", 100));
+        }
+
+        [Fact]
+        public void UdfoerKommandoRunsClientCommandsForwardsServerOnesAndRefusesOthers()
+        {
+            Assert.Equal(0, journal.udfoerKommando("", "", "12345", "AB", "", "", "", "TilmeldProjekt?projektnavn=Diabetes"));
+            JournalFixture.WaitFor(() => run.Count("<setProject><projectname>Diabetes</projectname>") == 1, 10);
+            Assert.Equal(0, journal.udfoerKommando("", "", "12345", "AB", "", "", "", "Server_Kommando"));
+            JournalFixture.WaitFor(() => run.Count("<kommandokode>Server_Kommando</kommandokode>") == 1, 10);
+            Assert.Equal(10, journal.udfoerKommando("", "", "12345", "AB", "", "", "", "intet token!"));
+        }
+    }
+}
