@@ -29,10 +29,15 @@ find-client: build
 	printf '<Properties><Property><Key>ClientPort</Key><Value>$(or $(CLIENT_PORT),9050)</Value></Property><Property><Key>DiscoveryAddress</Key><Value>127.0.0.1</Value></Property><Property><Key>UsedYdernr</Key><Value>$(YDERNR)</Value></Property></Properties>' > $(CLIENT_DIR)/Client.properties
 	$(MAKE) client
 
+# The journal system stand-in: calls one JournalInterface member of the running client, e.g.
+# make journal ARGS='indsaetDiagnose "" L1 12345 AB 0101011234 T90 Sukkersyge'
+journal: build
+	mono stubs/Journal/bin/Debug/net48/Journal.exe $(ARGS)
+
 # The report services stand-in on 127.0.0.1:$(REPORTS_PORT), serving the *.html reports in $(REPORTS_DIR)
 REPORTS_PORT = 8095
 REPORTS_DIR = Rapporter
 reports: build
 	mono stubs/ReportService/bin/Debug/net48/ReportService.exe $(REPORTS_PORT) $(REPORTS_DIR)
 
-.PHONY: build test server client find-client reports
+.PHONY: build test server client find-client reports journal

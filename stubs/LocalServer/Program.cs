@@ -45,6 +45,7 @@ namespace LocalServer
         public object postCommand(AsyncReply sender, string payload)
         {
             XmlElement command = Read(sender, payload);
+            Journal(sender, command);
             if (command.Name == "KeepAlive")
                 Push(sender, "<KeepAlive><Status>10</Status></KeepAlive>");
             return 0;
@@ -96,7 +97,8 @@ namespace LocalServer
             if (args.Length > 1) Discovery.Start(port, args[1]);
             string line;
             while ((line = Console.ReadLine()) != null)
-                if (line.Trim().Length > 0) server.PushToAll(line);
+                if (line.StartsWith("rows ")) server.PrintRows(line.Substring(5).Trim());
+                else if (line.Trim().Length > 0) server.PushToAll(line);
             System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
         }
     }
