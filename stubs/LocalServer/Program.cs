@@ -36,7 +36,9 @@ namespace LocalServer
                     lock (clients) clients.Remove(sender.getSenderIdentifier() ?? "");
                     return 0;
                 case "getNewSentinelVersionNumber":
-                    return "<Result><value>1</value></Result>";
+                    return NewVersion(command);
+                case "getClientPacket":
+                    return ClientPacket(command);
             }
             return 0;
         }
@@ -84,6 +86,7 @@ namespace LocalServer
     {
         static void Main(string[] args)
         {
+            args = ServerInterface.TakeUpdatesOption(args);
             int port = args.Length > 0 ? int.Parse(args[0]) : 9051;
             CryptUtils.InitCryptUtils("CRYPT_PASSPHRASE_PLACEHOLDER");
             ChannelServices.RegisterChannel(new HttpChannel(new Hashtable { { "port", port }, { "bindTo", "127.0.0.1" } },

@@ -3318,14 +3318,16 @@ namespace Sentinel
 
         public Int32 ReConnectToServer()
         {
-            clientStatus.Value=RegisterClient();
-            if (clientStatus.Value == 0)
+            // The result is kept apart: a keep-alive reply may set clientStatus while the remote log is set up.
+            Int32 status = RegisterClient();
+            clientStatus.Value = status;
+            if (status == 0)
             {
-                clientStatus.Value = 20;
+                clientStatus.Value = status = 20;
                 CreateRemoteLogAndProperties();                				
             }
 
-            return (int)clientStatus.Value;
+            return status;
         }
 
         public void FindLocalServer(String ydernr)
