@@ -46,8 +46,9 @@ namespace LocalServer
         {
             XmlElement command = Read(sender, payload);
             Journal(sender, command);
+            Registration(sender, command);
             if (command.Name == "KeepAlive")
-                Push(sender, "<KeepAlive><Status>10</Status></KeepAlive>");
+                Push(sender, keepAlive);
             return 0;
         }
 
@@ -63,8 +64,12 @@ namespace LocalServer
             return doc.DocumentElement;
         }
 
+        /// <summary>The KeepAlive answer: status 10, or the last keepalive typed on the input.</summary>
+        string keepAlive = "<KeepAlive><Status>10</Status></KeepAlive>";
+
         public void PushToAll(string xml)
         {
+            if (xml.TrimStart().StartsWith("<keepalive", StringComparison.OrdinalIgnoreCase)) keepAlive = xml;
             List<AsyncReply> all;
             lock (clients) all = new List<AsyncReply>(clients.Values);
             foreach (AsyncReply client in all) Push(client, xml);

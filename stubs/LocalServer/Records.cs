@@ -29,6 +29,7 @@ namespace LocalServer
             { "LaboratorieVaerdi", (Common + "Kode,KodeAnsvarlig,KodeBetydning,ProducentKode,Producent,_Operator,Vaerdi,Enhed,RefFra,RefTil,RefTekst,Abnorm,ProevetagningsTidspunkt,Kommentarer").Split(',') },
             { "Haendelse", (Common + "HaendelsesKode,HaendelsesData").Split(',') },
             { "ElektroniskPost", (Common + "Udgaaende,FraFil,PaaServer,SletEfterImport,PostEllerFilNavn").Split(',') },
+            { "Registrering", "ProjektNavn,Ydernr,Initialer,Cpr,Trigget,Besvaret,Opdateret,Svar".Split(',') },
         };
 
         readonly SqliteConnection db = OpenDatabase();
@@ -69,8 +70,11 @@ namespace LocalServer
                 case "Insert":
                 case "IndsaetStamdata":
                     foreach (XmlElement record in command.SelectNodes("DataRecord"))
-                        Insert(Text(record, "TableName"), record.SelectNodes("DataElements/DataElement").Cast<XmlElement>()
-                            .ToDictionary(e => Text(e, "FieldName"), e => Value(e)));
+                    {
+                        var fields = record.SelectNodes("DataElements/DataElement").Cast<XmlElement>().ToDictionary(e => Text(e, "FieldName"), e => Value(e));
+                        Insert(Text(record, "TableName"), fields);
+                        Trigger(sender, Text(record, "TableName"), fields);
+                    }
                     break;
                 case "indsaetPost":
                     Insert("ElektroniskPost", command.ChildNodes.Cast<XmlElement>().ToDictionary(e => e.Name, e => (object)e.InnerText));

@@ -108,6 +108,8 @@ namespace dk.dalvilix.Popup
 		public bool Activate()
 		{
 			if(form == null || form.IsDisposed || !form.Visible) return false;
+			// Activate alone raises nothing without a window manager (Mono on X).
+			form.BringToFront();
 			form.Activate();
 			return true;
 		}

@@ -1,0 +1,178 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Http;
+using System.Threading;
+using Xunit;
+
+namespace Sentinel.Tests
+{
+    /// <summary>
+    /// The local server stand-in and Client.exe as processes, started once; the stand-in pushes what is
+    /// written to its input (Client.reply, as the server calls it).
+    /// </summary>
+    public class PushFixture : IDisposable
+    {
+        const int ServerPort = 9571, ClientPort = 9570;
+        static readonly string dir = AppDomain.CurrentDomain.BaseDirectory;
+        public readonly Process Server, Client;
+        readonly List<string> lines = new List<string>();
+        public readonly ISentinelInterfaceInternal Journal;
+
+        public PushFixture()
+        {
+            Server = Start("LocalServer.exe", ServerPort.ToString());
+            Server.OutputDataReceived += (s, e) => { if (e.Data != null) lock (lines) lines.Add(e.Data); };
+            Server.BeginOutputReadLine();
+            File.WriteAllText(Path.Combine(dir, "Client.properties"), "<?xml version=\"1.0\" encoding=\"utf-8\"?><Properties>"
+                + "<Property><Key>LocalServerHost</Key><Value>127.0.0.1</Value></Property>"
+                + "<Property><Key>LocalServerPort</Key><Value>" + ServerPort + "</Value></Property>"
+                + "<Property><Key>ClientPort</Key><Value>" + ClientPort + "</Value></Property></Properties>");
+            Client = Start("Client.exe", "");
+            WaitFor(() => Count("<KeepAlive>") >= 1, 40);
+            if (ChannelServices.GetChannel("http client") == null)
+                ChannelServices.RegisterChannel(new HttpClientChannel(), false);
+            Journal = (ISentinelInterfaceInternal)Activator.GetObject(typeof(ISentinelInterfaceInternal),
+                "http://127.0.0.1:" + ClientPort + "/SentinelClient/JournalInterface");
+        }
+
+        static Process Start(string exe, string args)
+        {
+            return Process.Start(new ProcessStartInfo("mono", Path.Combine(dir, exe) + " " + args)
+                { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
+        }
+
+        public void Push(string xml) { Server.StandardInput.WriteLine(xml); }
+
+        public string[] Printed(string text) { lock (lines) return lines.Where(l => l.Contains(text)).ToArray(); }
+
+        public int Count(string text) { return Printed(text).Length; }
+
+        /// <summary>Runs a program (xwininfo, xdotool) and returns what it printed.</summary>
+        public static string Run(string exe, string args)
+        {
+            Process p = Process.Start(new ProcessStartInfo(exe, args) { UseShellExecute = false, RedirectStandardOutput = true });
+            string text = p.StandardOutput.ReadToEnd();
+            p.WaitForExit();
+            return text;
+        }
+
+        public static bool Window(string title) { return Run("xwininfo", "-root -tree").Contains("\"" + title); }
+
+        /// <summary>Clicks the newest window of that title at x, y inside it.</summary>
+        public static void Click(string title, int x, int y)
+        {
+            string id = Run("xdotool", "search --name \"^" + title + "$\"").Split('\n').First(l => l.Length > 0);
+            Run("xdotool", "mousemove --window " + id + " " + x + " " + y + " click 1");
+            Thread.Sleep(300);
+        }
+
+        public static void WaitFor(Func<bool> done, int seconds)
+        {
+            for (int i = 0; i < seconds * 10 && !done(); i++)
+                Thread.Sleep(100);
+            Assert.True(done());
+        }
+
+        public void Dispose()
+        {
+            foreach (Process p in new[] { Client, Server })
+                if (!p.HasExited) p.Kill();
+            File.Delete(Path.Combine(dir, "Client.properties"));
+        }
+    }
+
+    /// <summary>
+    /// Server-pushed messages (Client.gui_reply) and the questionnaire a journal insert triggers.
+    /// </summary>
+    [Collection("Client.exe")]
+    public class PushTests : IClassFixture<PushFixture>
+    {
+        readonly PushFixture run;
+
+        public PushTests(PushFixture fixture) { run = fixture; }
+
+        /// <summary>A runonclient script that reports the client's status text as a Haendelse through the client's services.</summary>
+        const string StatusScript = "<runonclient><Context><kode>status</kode></Context><Script><Method><Service><Type>dk.dalvilix.Script.XmlScript.ISentinelClientService, dk</Type></Service>"
+            + "registrerHaendelse4<String>2024-05-01T10:00:00</String><String>12345</String><String>AB</String><String></String><String></String><String>0101011234</String>"
+            + "<Var>kode</Var><Method><Service><Type>Sentinel.Client, Client</Type></Service>getStatusText</Method></Method></Script></runonclient>";
+
+        [Fact]
+        public void NoticesAndAdvisoriesShowPopupsWhoseClickOpensTheAdminWindow()
+        {
+            run.Push("<notification><header>Hej fra serveren</header><text>Test</text></notification>");
+            PushFixture.WaitFor(() => PushFixture.Window("Hej fra serveren"), 10);
+            run.Push("<adviserompraksisoptioner><ydernr>12345</ydernr><initialer>AB</initialer></adviserompraksisoptioner>");
+            PushFixture.WaitFor(() => PushFixture.Window("Praksis ops"), 10);
+            run.Push("<adviserompraksissamtykke><ydernr>12345</ydernr><initialer>AB</initialer></adviserompraksissamtykke>");
+            PushFixture.WaitFor(() => PushFixture.Window("Praksis samtykke"), 10);
+            // 067890 has not signed the agreement (Databehandleraftaler.txt).
+            run.Push("<adviseromtjekdatabehandleraftale><ydernr>067890</ydernr><initialer>AB</initialer></adviseromtjekdatabehandleraftale>");
+            PushFixture.WaitFor(() => PushFixture.Window("Ny Databehandleraftale"), 10);
+
+            run.Push("<advis_ventende_projekter_for_cpr><ydernr>12345</ydernr><initialer>AB</initialer><cpr>0101011235</cpr><countYdernr>2</countYdernr><countInitialer>1</countInitialer></advis_ventende_projekter_for_cpr>");
+            PushFixture.WaitFor(() => PushFixture.Window("Ventende registreringer"), 10);
+            PushFixture.Click("Ventende registreringer", 20, 20);
+            PushFixture.WaitFor(() => run.Count("<getwaitingprojects><ydernr>12345</ydernr><initialer></initialer><cpr>0101011235</cpr>") >= 1, 20);
+            PushFixture.WaitFor(() => PushFixture.Window("Sentinel administration"), 10);
+        }
+
+        [Fact]
+        public void AdminstrerAndUdfoerKommandoActAsFromTheJournal()
+        {
+            run.Push("<adminstrer><ydernr>12345</ydernr><initialer>AB</initialer><cpr>0101011236</cpr><kontekst>udfyldte</kontekst></adminstrer>");
+            PushFixture.WaitFor(() => run.Count("<cprnr>0101011236</cprnr>") >= 1, 20);
+            run.Push("<udfoerkommando><interfacetoken></interfacetoken><ydernr>12345</ydernr><initialer>AB</initialer><egenlaegeydernr></egenlaegeydernr>"
+                + "<egenlaegeinitialer></egenlaegeinitialer><cpr></cpr><kommandokode>FrameldProjekt?projektnavn=KOL</kommandokode></udfoerkommando>");
+            PushFixture.WaitFor(() => run.Count("<subProject><projectname>KOL</projectname><ydernr>12345</ydernr>") == 1, 10);
+        }
+
+        [Fact]
+        public void KeepAliveStatusSetsTheStatusTextAndAnErrorReconnectsWhichARunOnClientScriptReports()
+        {
+            foreach (var status in new[] { Tuple.Create(100, "Datafangst er aktivt slået fra"), Tuple.Create(31, "der ikke er logget bruger"), Tuple.Create(1, "ingen forbindelse"), Tuple.Create(10, "Sentinelklienten ok") })
+            {
+                int keepAlives = run.Count("<KeepAlive>");
+                run.Push("<keepalive><Status>" + status.Item1 + "</Status><ServerToken>Server?DB_Id=Klinik1</ServerToken></keepalive>");
+                PushFixture.WaitFor(() => run.Count("<KeepAlive>") >= keepAlives + 2, 20);
+                int reports = run.Count("<StringValue>status</StringValue>");
+                run.Push(StatusScript);
+                PushFixture.WaitFor(() => run.Count("<StringValue>status</StringValue>") == reports + 1, 10);
+                Assert.Contains(status.Item2, run.Printed("<StringValue>status</StringValue>").Last());
+            }
+            Assert.True(run.Count("<Register>") >= 2);
+        }
+
+        [Fact]
+        public void JournalOpenChangesThePatientTheToolsHear()
+        {
+            run.Journal.logInd("", "12345", "AB");
+            PushFixture.WaitFor(() => PushFixture.Window("KOL-vaerktoej: 12345 AB / -"), 20);
+            run.Push("<journalaabenchanged><ydernr>12345</ydernr><initialer>AB</initialer><cpr>0101011237</cpr><aaben>true</aaben></journalaabenchanged>");
+            PushFixture.WaitFor(() => PushFixture.Window("KOL-vaerktoej: 12345 AB / 0101011237"), 10);
+            run.Push("<journalaabenchanged><ydernr>12345</ydernr><initialer>AB</initialer><cpr>0101011237</cpr><aaben>false</aaben></journalaabenchanged>");
+            PushFixture.WaitFor(() => PushFixture.Window("KOL-vaerktoej: 12345 AB / -"), 10);
+        }
+
+        [Fact]
+        public void TriggeringInsertOpensTheQuestionnaireWhoseAnswerTheServerStores()
+        {
+            Assert.Equal(0, run.Journal.indsaetDiagnose("", "T1", "12345", "AB", "0101011238", "T90", "Sukkersyge"));
+            Assert.Equal(0, run.Journal.indsaetDiagnose("", "T2", "12345", "AB", "0101011238", "R95", "KOL"));
+            PushFixture.WaitFor(() => PushFixture.Window("KOL-kvalitet"), 20);
+            PushFixture.Click("KOL-kvalitet", 200, 176);
+            PushFixture.Run("xdotool", "type 1,8");
+            PushFixture.Run("xdotool", "key Tab");
+            PushFixture.Run("xdotool", "type ryger");
+            PushFixture.Click("KOL-kvalitet", 200, 238);
+            PushFixture.WaitFor(() => run.Count("<Update><DataRecord><TableName>KOL</TableName>") == 1, 10);
+            PushFixture.WaitFor(() => !PushFixture.Window("KOL-kvalitet"), 10);
+            run.Push("rows Registrering");
+            PushFixture.WaitFor(() => run.Count("row Registrering:") >= 1, 10);
+            Assert.Contains(run.Printed("row Registrering:"), r => r.Contains("Cpr=0101011238") && r.Contains("Besvaret=1") && r.Contains("Svar=FEV1=1,8; Rygestatus=ryger"));
+        }
+    }
+}
