@@ -158,8 +158,8 @@ namespace Sentinel.Tests
         [Fact]
         public void UdfoerKommandoRunsClientCommandsForwardsServerOnesAndRefusesOthers()
         {
-            Assert.Equal(0, journal.udfoerKommando("", "", "12345", "AB", "", "", "", "TilmeldProjekt?projektnavn=Diabetes"));
-            JournalFixture.WaitFor(() => run.Count("<setProject><projectname>Diabetes</projectname>") == 1, 10);
+            Assert.Equal(0, journal.udfoerKommando("", "", "12345", "AB", "", "", "", "TilmeldProjekt?projektnavn=Astma"));
+            JournalFixture.WaitFor(() => run.Count("<setProject><projectname>Astma</projectname>") == 1, 10);
             Assert.Equal(0, journal.udfoerKommando("", "", "12345", "AB", "", "", "", "Server_Kommando"));
             JournalFixture.WaitFor(() => run.Count("<kommandokode>Server_Kommando</kommandokode>") == 1, 10);
             Assert.Equal(10, journal.udfoerKommando("", "", "12345", "AB", "", "", "", "intet token!"));

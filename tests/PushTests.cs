@@ -126,8 +126,8 @@ namespace Sentinel.Tests
             run.Push("<adminstrer><ydernr>12345</ydernr><initialer>AB</initialer><cpr>0101011236</cpr><kontekst>udfyldte</kontekst></adminstrer>");
             PushFixture.WaitFor(() => run.Count("<cprnr>0101011236</cprnr>") >= 1, 20);
             run.Push("<udfoerkommando><interfacetoken></interfacetoken><ydernr>12345</ydernr><initialer>AB</initialer><egenlaegeydernr></egenlaegeydernr>"
-                + "<egenlaegeinitialer></egenlaegeinitialer><cpr></cpr><kommandokode>FrameldProjekt?projektnavn=KOL</kommandokode></udfoerkommando>");
-            PushFixture.WaitFor(() => run.Count("<subProject><projectname>KOL</projectname><ydernr>12345</ydernr>") == 1, 10);
+                + "<egenlaegeinitialer></egenlaegeinitialer><cpr></cpr><kommandokode>FrameldProjekt?projektnavn=Astma</kommandokode></udfoerkommando>");
+            PushFixture.WaitFor(() => run.Count("<subProject><projectname>Astma</projectname><ydernr>12345</ydernr>") == 1, 10);
         }
 
         [Fact]

@@ -49,6 +49,7 @@ namespace LocalServer
             XmlElement command = Read(sender, payload);
             Journal(sender, command);
             Registration(sender, command);
+            Admin(sender, command);
             if (command.Name == "KeepAlive")
                 Push(sender, keepAlive);
             return 0;

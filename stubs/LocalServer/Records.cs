@@ -1,7 +1,7 @@
 // Part of the local server stand-in: what the journal calls bring. The records are kept in an
 // in-memory SQLite database, one table per record table (a delete marks the row Slettet); getrecords
 // and query answer from it. LogInd/LogUd answer loggedinchanged; getprojects and hentydernroptioner
-// answer from Projects.xml beside the stand-in.
+// answer from what Admin.cs keeps of Projects.xml beside the stand-in.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -30,6 +30,9 @@ namespace LocalServer
             { "Haendelse", (Common + "HaendelsesKode,HaendelsesData").Split(',') },
             { "ElektroniskPost", (Common + "Udgaaende,FraFil,PaaServer,SletEfterImport,PostEllerFilNavn").Split(',') },
             { "Registrering", "ProjektNavn,Ydernr,Initialer,Cpr,Trigget,Besvaret,Opdateret,Svar".Split(',') },
+            { "SynkRegel", "Navn,Beskrivelse".Split(',') },
+            { "SynkYdernr", "Regel_Id,Ydernr,Tilmeldt".Split(',') },
+            { "PraksisOption", "Ydernr,Navn,Vaerdi".Split(',') },
         };
 
         readonly SqliteConnection db = OpenDatabase();
@@ -41,6 +44,7 @@ namespace LocalServer
             foreach (var t in Tables)
                 Execute(db, "CREATE TABLE " + t.Key + " (S_Id INTEGER PRIMARY KEY, Slettet INTEGER NOT NULL DEFAULT 0, "
                     + string.Join(", ", t.Value.Select(c => "\"" + c + "\"")) + ")", new Dictionary<string, object>());
+            Seed(db);
             return db;
         }
 
@@ -90,13 +94,13 @@ namespace LocalServer
                         new object[] { Text(command, "ydernr"), Text(command, "initialer"), command.Name == "LogInd" }).OuterXml);
                     break;
                 case "getprojects":
-                    XmlDocument answer = Answer(id.Length > 0 ? command.Name : "projects", id, Data().SelectNodes("GetSentinelProjects"));
+                    XmlDocument answer = Answer(id.Length > 0 ? command.Name : "projects", id, Projects(Text(command, "ydernr")));
                     if (id.Length == 0)
                         foreach (string field in new[] { "ydernr", "initialer" }) ComUtil.addParameter(answer, field, Text(command, field));
                     Push(sender, answer.OuterXml);
                     break;
                 case "hentydernroptioner":
-                    Push(sender, Answer(command.Name, id, Data().SelectNodes("Praksis[ydernr='" + Text(command, "ydernr").Replace("'", "") + "']/*")).OuterXml);
+                    Push(sender, Answer(command.Name, id, Options(Text(command, "ydernr"))).OuterXml);
                     break;
                 case "getrecords":
                     string table = Table(Text(command, "tablename"));

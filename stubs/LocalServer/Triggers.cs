@@ -3,7 +3,7 @@
 // Code="R95" Questions="FEV1,Rygestatus"/>); an inserted record that matches it makes a waiting
 // registration (table Registrering) for the patient and pushes triggedproject to the client that sent
 // the insert. The questionnaire's answer (Update) marks it answered and keeps the entered values (Svar);
-// getwaitingprojects lists the waiting ones and edittriggedproject sends one again.
+// edittriggedproject sends one again (the lists are in Admin.cs).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -77,7 +77,7 @@ namespace LocalServer
             return all.ChildNodes;
         }
 
-        /// <summary>Handles the questionnaire's commands: the answer (Update), the waiting list and a registration asked for again.</summary>
+        /// <summary>Handles the questionnaire's commands: the answer (Update) and a registration asked for again.</summary>
         void Registration(AsyncReply sender, XmlElement command)
         {
             switch (command.Name)
@@ -92,16 +92,7 @@ namespace LocalServer
                         lock (db)
                             Execute(db, "UPDATE Registrering SET Besvaret = @Besvaret, Opdateret = @Opdateret, Svar = @Svar WHERE S_Id = @id", args);
                     }
-                    break;
-                case "getwaitingprojects":
-                    var filter = new Dictionary<string, object> { { "@Ydernr", Text(command, "ydernr") }, { "@Cpr", Text(command, "cpr") } };
-                    XmlDocument answer = ComUtil.makeSimpleCommand("waitingprojects");
-                    XmlElement waiting = answer.DocumentElement.AddE("WaitingProjects");
-                    foreach (XmlNode p in Registrations("Besvaret = 0 AND Ydernr = @Ydernr AND (@Cpr = '' OR Cpr = @Cpr)", filter))
-                        foreach (XmlNode part in p.ChildNodes)
-                            if (part.Name == "ProjectData" || waiting.SelectSingleNode("SentinelProject[ProjectDefinition/ProjectName='" + Text(part, "ProjectDefinition/ProjectName") + "']") == null)
-                                waiting.AppendChild(answer.ImportNode(part, true));
-                    Push(sender, answer.OuterXml);
+                    Push(sender, "<finishprojectschanged/>");
                     break;
                 case "edittriggedproject":
                     Push(sender, Answer(command.Name, "", Registrations("S_Id = @id", new Dictionary<string, object> { { "@id", ComUtil.Value(command, "s_id", -1) } })).OuterXml);

@@ -369,7 +369,7 @@ namespace Sentinel
                         String s_name = XmlUtil.Value(xn, "ProjectAnswer/DataRecords/DataRecord/TableName", "", null);
                         // The visible project name is used when a matching project node is found.
                         // Otherwise the table name from the answer is shown as it is.
-                        System.Xml.XmlNode sp = (System.Xml.XmlNode)SentinelProjectsWaiting[s_name];
+                        System.Xml.XmlNode sp = (System.Xml.XmlNode)SentinelProjectsUpdatable[s_name];
                         if (sp != null)
                         {
                             s_name = XmlUtil.Value(sp, "ProjectDefinition/ProjectVisibleName", s_name, null);

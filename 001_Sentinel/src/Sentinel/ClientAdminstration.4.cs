@@ -222,7 +222,7 @@ namespace Sentinel {
 
         private void getFinishProjects()
         {
-            setUD_Searching();
+            setUP_Searching();
 
             string pCprNr = null;
             // An empty CPR box sends null, which means no CPR filter.

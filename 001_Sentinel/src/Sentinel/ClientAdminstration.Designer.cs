@@ -200,6 +200,8 @@ namespace Sentinel
 
 			this.ClientAdministrationTabControl.Controls.AddRange(new Control[] { this.VentendeProjekterTabPage, this.VisningOgAendringsTabPage, this.ProjektRegelTabPage, this.PraksisSamtykkeTabPage, this.SystemSetupTabPage, this.SetupTabPage, this.RegelTilmeldingTabPage, this.OverfoerselTabPage, this.ProjekttilmeldingTabPage, this.SupportTabPage });
 			this.ClientAdministrationTabControl.Dock = DockStyle.Fill;
+			// Not a tab stop: when ReShow removes the page holding the focus, Mono moves the focus to the next tab stop, and the tab control would read its stale selected page (ArgumentOutOfRangeException while painting).
+			this.ClientAdministrationTabControl.TabStop = false;
 			this.ClientAdministrationTabControl.SelectedIndexChanged += new EventHandler(this.ClientAdministrationTabControl_SelectedIndexChanged);
 			this.ClientAdministrationTabControl.SelectedIndexChanged += new EventHandler(this.ClientAdministrationTabControl_SelectedIndexChanged_1);
 			this.ClientAdministrationTabControl.TabIndexChanged += new EventHandler(this.ClientAdministrationTabControl_TabIndexChanged);

@@ -1,0 +1,180 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Http;
+using System.Threading;
+using Xunit;
+
+namespace Sentinel.Tests
+{
+    /// <summary>
+    /// The local server stand-in and Client.exe as processes, started once.
+    /// </summary>
+    public class AdminFixture : IDisposable
+    {
+        const int ServerPort = 9671, ClientPort = 9670;
+        static readonly string dir = AppDomain.CurrentDomain.BaseDirectory;
+        public readonly Process Server, Client;
+        readonly System.Collections.Generic.List<string> lines = new System.Collections.Generic.List<string>();
+        public readonly ISentinelInterfaceInternal Journal;
+
+        public AdminFixture()
+        {
+            Server = Start("LocalServer.exe", ServerPort.ToString());
+            Server.OutputDataReceived += (s, e) => { if (e.Data != null) lock (lines) lines.Add(e.Data); };
+            Server.BeginOutputReadLine();
+            File.WriteAllText(Path.Combine(dir, "Client.properties"), "<?xml version=\"1.0\" encoding=\"utf-8\"?><Properties>"
+                + "<Property><Key>LocalServerHost</Key><Value>127.0.0.1</Value></Property>"
+                + "<Property><Key>LocalServerPort</Key><Value>" + ServerPort + "</Value></Property>"
+                + "<Property><Key>ClientPort</Key><Value>" + ClientPort + "</Value></Property></Properties>");
+            Client = Start("Client.exe", "");
+            PushFixture.WaitFor(() => Count("<KeepAlive>") >= 1, 40);
+            if (ChannelServices.GetChannel("http client") == null)
+                ChannelServices.RegisterChannel(new HttpClientChannel(), false);
+            Journal = (ISentinelInterfaceInternal)Activator.GetObject(typeof(ISentinelInterfaceInternal),
+                "http://127.0.0.1:" + ClientPort + "/SentinelClient/JournalInterface");
+        }
+
+        static Process Start(string exe, string args)
+        {
+            return Process.Start(new ProcessStartInfo("mono", Path.Combine(dir, exe) + " " + args)
+                { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
+        }
+
+        public int Count(string text) { lock (lines) return lines.Count(l => l.Contains(text)); }
+
+        /// <summary>True once the stand-in's table has a row containing all the texts ("rows" typed on its input).</summary>
+        public bool Row(string table, params string[] texts)
+        {
+            Server.StandardInput.WriteLine("rows " + table);
+            Thread.Sleep(300);
+            lock (lines) return lines.Any(l => l.StartsWith("row " + table + ":") && texts.All(l.Contains));
+        }
+
+        /// <summary>Opens the administration window as the journal does and waits for the command it sends (or the window named so).</summary>
+        public void Admin(string ydernr, string cpr, string kontekst, string sent)
+        {
+            int before = Count(sent);
+            Journal.administrer5("", ydernr, "AB", cpr, kontekst);
+            PushFixture.WaitFor(() => Count(sent) > before || Visible(sent), 20);
+            Thread.Sleep(1500);
+        }
+
+        /// <summary>Clicks at x, y inside the newest visible window whose name starts with name.</summary>
+        public static void Click(string name, int x = 10, int y = 10)
+        {
+            string id = PushFixture.Run("xdotool", "search --onlyvisible --name \"^" + name + "\"").Split('\n').Last(l => l.Length > 0);
+            PushFixture.Run("xdotool", "mousemove --window " + id + " " + x + " " + y + " click 1");
+            Thread.Sleep(500);
+        }
+
+        public static bool Visible(string name) { return PushFixture.Run("xdotool", "search --onlyvisible --name \"^" + name + "\"").Trim().Length > 0; }
+
+        public void Dispose()
+        {
+            foreach (Process p in new[] { Client, Server })
+                if (!p.HasExited) p.Kill();
+            File.Delete(Path.Combine(dir, "Client.properties"));
+        }
+    }
+
+    /// <summary>
+    /// The administration window's screens (ClientAdminstration) on the stand-in's data, opened as the journal opens them.
+    /// </summary>
+    [Collection("Client.exe")]
+    public class AdminTests : IClassFixture<AdminFixture>
+    {
+        readonly AdminFixture run;
+
+        public AdminTests(AdminFixture fixture) { run = fixture; }
+
+        [Fact]
+        public void VentendeFillsInTheSelectedRegistrationFromTheServer()
+        {
+            run.Journal.indsaetDiagnose("", "V1", "12345", "AB", "0101014001", "R95", "KOL");
+            PushFixture.WaitFor(() => run.Row("Registrering", "Cpr=0101014001", "Besvaret=0"), 10);
+            run.Admin("12345", "0101014001", "ventende", "<cpr>0101014001</cpr><inklikketilmeldte>");
+            PushFixture.WaitFor(() =>
+            {
+                AdminFixture.Click("Filter", 60, 108);
+                AdminFixture.Click("&Udfyld");
+                return run.Count("<edittriggedproject><projektnavn>KOL</projektnavn>") >= 1;
+            }, 10);
+        }
+
+        [Fact]
+        public void UdfyldtePreviewsAndDeletesTheAnsweredRegistration()
+        {
+            run.Journal.indsaetDiagnose("", "U1", "12345", "AB", "0101014002", "R95", "KOL");
+            PushFixture.WaitFor(() => PushFixture.Window("KOL-kvalitet"), 20);
+            // Sends every open questionnaire, the newest first.
+            while (AdminFixture.Visible("KOL-kvalitet"))
+                AdminFixture.Click("KOL-kvalitet", 200, 238);
+            PushFixture.WaitFor(() => run.Row("Registrering", "Cpr=0101014002", "Besvaret=1"), 10);
+
+            run.Admin("12345", "0101014002", "udfyldte", "<cprnr>0101014002</cprnr>");
+            AdminFixture.Click("Find patient", 60, 124);
+            PushFixture.WaitFor(() => run.Count("<previewtriggedproject>") == 1 && AdminFixture.Visible("Inhold af valgte registreringer"), 10);
+            AdminFixture.Click("&Slet");
+            PushFixture.WaitFor(() => run.Row("Registrering", "Cpr=0101014002", "Besvaret=-2"), 10);
+        }
+
+        [Fact]
+        public void EditeringDeletesTheSelectedDiagnosis()
+        {
+            run.Journal.indsaetDiagnose("", "E1", "12345", "AB", "0101014003", "T90", "Sukkersyge");
+            run.Admin("12345", "0101014003", "editering", "<tablename>Ydelse</tablename>");
+            AdminFixture.Click("Find patient", 99, 86);
+            AdminFixture.Click("Find patient", 60, 125);
+            AdminFixture.Click("&Slet");
+            PushFixture.WaitFor(() => run.Row("Diagnose", "LokalId=E1", "Slettet=1"), 10);
+        }
+
+        [Fact]
+        public void TilmeldingEnrolsTheCheckedProject()
+        {
+            run.Admin("12345", "", "tilmelding", "<getprojects>");
+            AdminFixture.Click("Sentinel administration", 48, 160);
+            AdminFixture.Click("Sentinel administration", 13, 160);
+            PushFixture.WaitFor(() => run.Count("<setProject><projectname>Diabetes</projectname>") == 1, 10);
+            PushFixture.WaitFor(() => run.Row("SynkYdernr", "Regel_Id=2 Ydernr=12345 Tilmeldt=1"), 10);
+        }
+
+        [Fact]
+        public void PraksissamtykkeShowsTheSignedAgreementAndGemGivesTheNormalScreens()
+        {
+            // 054321 has no consent in Projects.xml and a signed agreement in Databehandleraftaler.txt.
+            run.Admin("054321", "", "praksissamtykke", "<hentydernroptioner");
+            AdminFixture.Click("Jeg er dataansvarlig", 5, 8);
+            PushFixture.WaitFor(() => AdminFixture.Visible("Databehandleraftalen er underskrevet"), 15);
+            AdminFixture.Click("&Gem");
+            PushFixture.WaitFor(() => run.Row("PraksisOption", "Ydernr=054321 Navn=praksissamtykke Vaerdi=true"), 10);
+            PushFixture.WaitFor(() => AdminFixture.Visible("Ventende registreringer"), 10);
+        }
+
+        [Fact]
+        public void OpsaetningStartsTheSyncWhoseTimeSupportReadsAndGemReconnects()
+        {
+            run.Admin("12345", "", "opsaetning", "Start synkronisering");
+            AdminFixture.Click("Start synkronisering");
+            PushFixture.WaitFor(() => run.Count("<SyncronizeWithCentralServer />") == 1, 10);
+
+            // The waiting list's label shows the server's LastUpdate; the support tab (typing supportcode1) its rules.
+            run.Admin("12345", "", "ventende", "<getwaitingprojects>");
+            PushFixture.WaitFor(() => AdminFixture.Visible(DateTime.Now.ToString("yyyy-MM-dd")), 10);
+            AdminFixture.Click("Sentinel administration", 400, 8);
+            PushFixture.Run("xdotool", "type supportcode1");
+            AdminFixture.Click("Sentinel administration", 405, 37);
+            int queries = run.Count("<tablename>SynkRegel</tablename>");
+            AdminFixture.Click("&Hent");
+            PushFixture.WaitFor(() => run.Count("<tablename>SynkRegel</tablename>") >= queries + 2, 10);
+
+            run.Admin("12345", "", "opsaetning", "Start synkronisering");
+            int registers = run.Count("<Register>");
+            AdminFixture.Click("&Gem");
+            PushFixture.WaitFor(() => run.Count("<Register>") > registers, 20);
+        }
+    }
+}
