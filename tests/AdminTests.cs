@@ -1,9 +1,5 @@
 using System;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
-using System.Runtime.Remoting.Channels;
-using System.Runtime.Remoting.Channels.Http;
 using System.Threading;
 using Xunit;
 
@@ -12,45 +8,16 @@ namespace Sentinel.Tests
     /// <summary>
     /// The local server stand-in and Client.exe as processes, started once.
     /// </summary>
-    public class AdminFixture : IDisposable
+    public class AdminFixture : Programs
     {
-        const int ServerPort = 9671, ClientPort = 9670;
-        static readonly string dir = AppDomain.CurrentDomain.BaseDirectory;
-        public readonly Process Server, Client;
-        readonly System.Collections.Generic.List<string> lines = new System.Collections.Generic.List<string>();
-        public readonly ISentinelInterfaceInternal Journal;
-
-        public AdminFixture()
-        {
-            Server = Start("LocalServer.exe", ServerPort.ToString());
-            Server.OutputDataReceived += (s, e) => { if (e.Data != null) lock (lines) lines.Add(e.Data); };
-            Server.BeginOutputReadLine();
-            File.WriteAllText(Path.Combine(dir, "Client.properties"), "<?xml version=\"1.0\" encoding=\"utf-8\"?><Properties>"
-                + "<Property><Key>LocalServerHost</Key><Value>127.0.0.1</Value></Property>"
-                + "<Property><Key>LocalServerPort</Key><Value>" + ServerPort + "</Value></Property>"
-                + "<Property><Key>ClientPort</Key><Value>" + ClientPort + "</Value></Property></Properties>");
-            Client = Start("Client.exe", "");
-            PushFixture.WaitFor(() => Count("<KeepAlive>") >= 1, 40);
-            if (ChannelServices.GetChannel("http client") == null)
-                ChannelServices.RegisterChannel(new HttpClientChannel(), false);
-            Journal = (ISentinelInterfaceInternal)Activator.GetObject(typeof(ISentinelInterfaceInternal),
-                "http://127.0.0.1:" + ClientPort + "/SentinelClient/JournalInterface");
-        }
-
-        static Process Start(string exe, string args)
-        {
-            return Process.Start(new ProcessStartInfo("mono", Path.Combine(dir, exe) + " " + args)
-                { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
-        }
-
-        public int Count(string text) { lock (lines) return lines.Count(l => l.Contains(text)); }
+        public AdminFixture() : base(9671, 9670) { WaitFor(() => Count("<KeepAlive>") >= 1, 40); }
 
         /// <summary>True once the stand-in's table has a row containing all the texts ("rows" typed on its input).</summary>
         public bool Row(string table, params string[] texts)
         {
-            Server.StandardInput.WriteLine("rows " + table);
+            Push("rows " + table);
             Thread.Sleep(300);
-            lock (lines) return lines.Any(l => l.StartsWith("row " + table + ":") && texts.All(l.Contains));
+            lock (Server.Lines) return Server.Lines.Any(l => l.StartsWith("row " + table + ":") && texts.All(l.Contains));
         }
 
         /// <summary>Opens the administration window as the journal does and waits for the command it sends (or the window named so).</summary>
@@ -58,26 +25,19 @@ namespace Sentinel.Tests
         {
             int before = Count(sent);
             Journal.administrer5("", ydernr, "AB", cpr, kontekst);
-            PushFixture.WaitFor(() => Count(sent) > before || Visible(sent), 20);
+            WaitFor(() => Count(sent) > before || Visible(sent), 20);
             Thread.Sleep(1500);
         }
 
         /// <summary>Clicks at x, y inside the newest visible window whose name starts with name.</summary>
-        public static void Click(string name, int x = 10, int y = 10)
+        public static new void Click(string name, int x = 10, int y = 10)
         {
-            string id = PushFixture.Run("xdotool", "search --onlyvisible --name \"^" + name + "\"").Split('\n').Last(l => l.Length > 0);
-            PushFixture.Run("xdotool", "mousemove --window " + id + " " + x + " " + y + " click 1");
+            string id = Run("xdotool", "search --onlyvisible --name \"^" + name + "\"").Split('\n').Last(l => l.Length > 0);
+            Run("xdotool", "mousemove --window " + id + " " + x + " " + y + " click 1");
             Thread.Sleep(500);
         }
 
-        public static bool Visible(string name) { return PushFixture.Run("xdotool", "search --onlyvisible --name \"^" + name + "\"").Trim().Length > 0; }
-
-        public void Dispose()
-        {
-            foreach (Process p in new[] { Client, Server })
-                if (!p.HasExited) p.Kill();
-            File.Delete(Path.Combine(dir, "Client.properties"));
-        }
+        public static bool Visible(string name) { return Run("xdotool", "search --onlyvisible --name \"^" + name + "\"").Length > 0; }
     }
 
     /// <summary>

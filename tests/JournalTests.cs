@@ -1,11 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
-using System.Linq;
-using System.Runtime.Remoting.Channels;
-using System.Runtime.Remoting.Channels.Http;
-using System.Threading;
 using Xunit;
 
 namespace Sentinel.Tests
@@ -13,73 +5,18 @@ namespace Sentinel.Tests
     /// <summary>
     /// The local server stand-in and Client.exe as processes, started once for the class.
     /// </summary>
-    public class JournalFixture : IDisposable
+    public class JournalFixture : Programs
     {
-        const int ServerPort = 9273, ClientPort = 9272;
-        static readonly string dir = AppDomain.CurrentDomain.BaseDirectory;
-        public readonly Process Server, Client;
-        public readonly List<string> Lines = new List<string>();
-        public readonly ISentinelInterfaceInternal Journal;
-
-        public JournalFixture()
-        {
-            Server = Start("LocalServer.exe", ServerPort.ToString());
-            Server.OutputDataReceived += (s, e) => { if (e.Data != null) lock (Lines) Lines.Add(e.Data); };
-            Server.BeginOutputReadLine();
-            File.WriteAllText(Path.Combine(dir, "Client.properties"), "<?xml version=\"1.0\" encoding=\"utf-8\"?><Properties>"
-                + "<Property><Key>LocalServerHost</Key><Value>127.0.0.1</Value></Property>"
-                + "<Property><Key>LocalServerPort</Key><Value>" + ServerPort + "</Value></Property>"
-                + "<Property><Key>ClientPort</Key><Value>" + ClientPort + "</Value></Property></Properties>");
-            Client = Start("Client.exe", "");
-            WaitFor(() => Count("<KeepAlive>") >= 1, 40);
-            if (ChannelServices.GetChannel("http client") == null)
-                ChannelServices.RegisterChannel(new HttpClientChannel(), false);
-            Journal = (ISentinelInterfaceInternal)Activator.GetObject(typeof(ISentinelInterfaceInternal),
-                "http://127.0.0.1:" + ClientPort + "/SentinelClient/JournalInterface");
-        }
-
-        static Process Start(string exe, string args)
-        {
-            return Process.Start(new ProcessStartInfo("mono", Path.Combine(dir, exe) + " " + args)
-                { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
-        }
-
-        /// <summary>The server's lines so far that contain text.</summary>
-        public string[] Printed(string text) { lock (Lines) return Lines.Where(l => l.Contains(text)).ToArray(); }
-
-        public int Count(string text) { return Printed(text).Length; }
+        public JournalFixture() : base(9273, 9272) { WaitFor(() => Count("<KeepAlive>") >= 1, 40); }
 
         /// <summary>The stand-in's rows of the table ("rows" typed on its input).</summary>
         public string[] Rows(string table, int expected)
         {
-            Server.StandardInput.WriteLine("rows " + table);
+            Push("rows " + table);
             WaitFor(() => Count("row " + table + ":") >= expected, 10);
             string[] rows = Printed("row " + table + ":");
-            lock (Lines) Lines.RemoveAll(l => l.StartsWith("row "));
+            lock (Server.Lines) Server.Lines.RemoveAll(l => l.StartsWith("row "));
             return rows;
-        }
-
-        /// <summary>The names of the windows on the display (xwininfo).</summary>
-        public static string Windows()
-        {
-            Process p = Process.Start(new ProcessStartInfo("xwininfo", "-root -tree") { UseShellExecute = false, RedirectStandardOutput = true });
-            string text = p.StandardOutput.ReadToEnd();
-            p.WaitForExit();
-            return text;
-        }
-
-        public static void WaitFor(Func<bool> done, int seconds)
-        {
-            for (int i = 0; i < seconds * 10 && !done(); i++)
-                Thread.Sleep(100);
-            Assert.True(done());
-        }
-
-        public void Dispose()
-        {
-            foreach (Process p in new[] { Client, Server })
-                if (!p.HasExited) p.Kill();
-            File.Delete(Path.Combine(dir, "Client.properties"));
         }
     }
 

@@ -1,11 +1,5 @@
 using System;
-using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
-using System.Runtime.Remoting.Channels;
-using System.Runtime.Remoting.Channels.Http;
-using System.Threading;
 using Xunit;
 
 namespace Sentinel.Tests
@@ -14,75 +8,9 @@ namespace Sentinel.Tests
     /// The local server stand-in and Client.exe as processes, started once; the stand-in pushes what is
     /// written to its input (Client.reply, as the server calls it).
     /// </summary>
-    public class PushFixture : IDisposable
+    public class PushFixture : Programs
     {
-        const int ServerPort = 9571, ClientPort = 9570;
-        static readonly string dir = AppDomain.CurrentDomain.BaseDirectory;
-        public readonly Process Server, Client;
-        readonly List<string> lines = new List<string>();
-        public readonly ISentinelInterfaceInternal Journal;
-
-        public PushFixture()
-        {
-            Server = Start("LocalServer.exe", ServerPort.ToString());
-            Server.OutputDataReceived += (s, e) => { if (e.Data != null) lock (lines) lines.Add(e.Data); };
-            Server.BeginOutputReadLine();
-            File.WriteAllText(Path.Combine(dir, "Client.properties"), "<?xml version=\"1.0\" encoding=\"utf-8\"?><Properties>"
-                + "<Property><Key>LocalServerHost</Key><Value>127.0.0.1</Value></Property>"
-                + "<Property><Key>LocalServerPort</Key><Value>" + ServerPort + "</Value></Property>"
-                + "<Property><Key>ClientPort</Key><Value>" + ClientPort + "</Value></Property></Properties>");
-            Client = Start("Client.exe", "");
-            WaitFor(() => Count("<KeepAlive>") >= 1, 40);
-            if (ChannelServices.GetChannel("http client") == null)
-                ChannelServices.RegisterChannel(new HttpClientChannel(), false);
-            Journal = (ISentinelInterfaceInternal)Activator.GetObject(typeof(ISentinelInterfaceInternal),
-                "http://127.0.0.1:" + ClientPort + "/SentinelClient/JournalInterface");
-        }
-
-        static Process Start(string exe, string args)
-        {
-            return Process.Start(new ProcessStartInfo("mono", Path.Combine(dir, exe) + " " + args)
-                { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
-        }
-
-        public void Push(string xml) { Server.StandardInput.WriteLine(xml); }
-
-        public string[] Printed(string text) { lock (lines) return lines.Where(l => l.Contains(text)).ToArray(); }
-
-        public int Count(string text) { return Printed(text).Length; }
-
-        /// <summary>Runs a program (xwininfo, xdotool) and returns what it printed.</summary>
-        public static string Run(string exe, string args)
-        {
-            Process p = Process.Start(new ProcessStartInfo(exe, args) { UseShellExecute = false, RedirectStandardOutput = true });
-            string text = p.StandardOutput.ReadToEnd();
-            p.WaitForExit();
-            return text;
-        }
-
-        public static bool Window(string title) { return Run("xwininfo", "-root -tree").Contains("\"" + title); }
-
-        /// <summary>Clicks the newest window of that title at x, y inside it.</summary>
-        public static void Click(string title, int x, int y)
-        {
-            string id = Run("xdotool", "search --name \"^" + title + "$\"").Split('\n').First(l => l.Length > 0);
-            Run("xdotool", "mousemove --window " + id + " " + x + " " + y + " click 1");
-            Thread.Sleep(300);
-        }
-
-        public static void WaitFor(Func<bool> done, int seconds)
-        {
-            for (int i = 0; i < seconds * 10 && !done(); i++)
-                Thread.Sleep(100);
-            Assert.True(done());
-        }
-
-        public void Dispose()
-        {
-            foreach (Process p in new[] { Client, Server })
-                if (!p.HasExited) p.Kill();
-            File.Delete(Path.Combine(dir, "Client.properties"));
-        }
+        public PushFixture() : base(9571, 9570) { WaitFor(() => Count("<KeepAlive>") >= 1, 40); }
     }
 
     /// <summary>
