@@ -74,6 +74,36 @@ namespace Sentinel.Tests
             Assert.True(run.Count("<Register>") >= 2);
         }
 
+        static string Query(string query, string name)
+        {
+            return query.TrimStart('?').Split('&').Select(p => p.Split('=')).First(p => p[0] == name)[1];
+        }
+
+        static string UrlDecrypt(string s)
+        {
+            s = s.Replace('-', '+').Replace('_', '/');
+            return dk.dalvilix.Cryptography.CryptUtils.Decrypt(s.PadRight(s.Length + (4 - s.Length % 4) % 4, '='));
+        }
+
+        [Fact]
+        public void RunOnClientScriptGetsAOneTimeLoginUrlWhoseCredentialsDecryptToTheLoggedInUser()
+        {
+            run.Journal.logInd("", "12345", "AB");
+            PushFixture.WaitFor(() => run.Count("<getprojects>") >= 1, 10);
+            run.Push("<runonclient><Context><kode>otl</kode></Context><Script><Method><Service><Type>dk.dalvilix.Script.XmlScript.ISentinelClientService, dk</Type></Service>"
+                + "registrerHaendelse4<String>2024-05-01T10:00:00</String><String>12345</String><String>AB</String><String></String><String></String><String>0101011234</String>"
+                + "<Var>kode</Var><Method><Service><Type>dk.dalvilix.Script.XmlScript.ISentinelClientService, dk</Type></Service>GetOneTimeLoginUrl"
+                + "<String>http://127.0.0.1/onetimelogin</String><String>https://127.0.0.1/journal?x=1</String></Method></Method></Script></runonclient>");
+            PushFixture.WaitFor(() => run.Count("<StringValue>otl</StringValue>") == 1, 10);
+
+            string insert = run.Printed("<StringValue>otl</StringValue>")[0];
+            System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+            doc.LoadXml(insert.Substring(insert.IndexOf('<')));
+            Uri url = new Uri(doc.SelectSingleNode("//DataElement[translate(FieldName,'HD','hd')='haendelsesdata']/StringValue").InnerText);
+            string login = UrlDecrypt(Uri.UnescapeDataString(Query(url.Query, "credentials")));
+            Assert.Equal("12345_AB", UrlDecrypt(Uri.UnescapeDataString(Query(login, "Credentials"))));
+        }
+
         [Fact]
         public void JournalOpenChangesThePatientTheToolsHear()
         {
