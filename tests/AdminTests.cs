@@ -32,6 +32,7 @@ namespace Sentinel.Tests
         /// <summary>Clicks at x, y inside the newest visible window whose name starts with name.</summary>
         public static new void Click(string name, int x = 10, int y = 10)
         {
+            WaitFor(() => Visible(name), 10);
             string id = Run("xdotool", "search --onlyvisible --name \"^" + name + "\"").Split('\n').Last(l => l.Length > 0);
             Run("xdotool", "mousemove --window " + id + " " + x + " " + y + " click 1");
             Thread.Sleep(500);

@@ -106,6 +106,7 @@ namespace Sentinel.Tests
         /// <summary>Clicks the newest window of that title at x, y inside it.</summary>
         public static void Click(string title, int x, int y)
         {
+            WaitFor(() => Window(title), 10);
             string id = Run("xdotool", "search --name \"^" + title + "$\"").Split('\n').First(l => l.Length > 0);
             Run("xdotool", "mousemove --window " + id + " " + x + " " + y + " click 1");
             Thread.Sleep(300);
