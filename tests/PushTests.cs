@@ -61,7 +61,11 @@ namespace Sentinel.Tests
         [Fact]
         public void KeepAliveStatusSetsTheStatusTextAndAnErrorReconnectsWhichARunOnClientScriptReports()
         {
-            foreach (var status in new[] { Tuple.Create(100, "Datafangst er aktivt slået fra"), Tuple.Create(31, "der ikke er logget bruger"), Tuple.Create(1, "ingen forbindelse"), Tuple.Create(10, "Sentinelklienten ok") })
+            // An error status makes the client register again at once, so its text does not last long enough to be read.
+            int registers = run.Count("<Register>");
+            run.Push("<keepalive><Status>1</Status></keepalive>");
+            PushFixture.WaitFor(() => run.Count("<Register>") > registers, 30);
+            foreach (var status in new[] { Tuple.Create(100, "Datafangst er aktivt slået fra"), Tuple.Create(31, "der ikke er logget bruger"), Tuple.Create(10, "Sentinelklienten ok") })
             {
                 int keepAlives = run.Count("<KeepAlive>");
                 run.Push("<keepalive><Status>" + status.Item1 + "</Status><ServerToken>Server?DB_Id=Klinik1</ServerToken></keepalive>");
@@ -71,7 +75,6 @@ namespace Sentinel.Tests
                 PushFixture.WaitFor(() => run.Count("<StringValue>status</StringValue>") == reports + 1, 10);
                 Assert.Contains(status.Item2, run.Printed("<StringValue>status</StringValue>").Last());
             }
-            Assert.True(run.Count("<Register>") >= 2);
         }
 
         static string Query(string query, string name)
