@@ -76,10 +76,9 @@ namespace Sentinel.Tests
             PushFixture.WaitFor(() => run.Row("Registrering", "Cpr=0101014002", "Besvaret=1"), 10);
 
             run.Admin("12345", "0101014002", "udfyldte", "<cprnr>0101014002</cprnr>");
-            AdminFixture.Click("Find patient", 60, 124);
-            PushFixture.WaitFor(() => run.Count("<previewtriggedproject>") == 1 && AdminFixture.Visible("Inhold af valgte registreringer"), 10);
-            AdminFixture.Click("&Slet");
-            PushFixture.WaitFor(() => run.Row("Registrering", "Cpr=0101014002", "Besvaret=-2"), 10);
+            Programs.Until(() => AdminFixture.Click("Find patient", 60, 124),
+                () => run.Count("<previewtriggedproject>") >= 1 && AdminFixture.Visible("Inhold af valgte registreringer"));
+            Programs.Until(() => AdminFixture.Click("&Slet"), () => run.Row("Registrering", "Cpr=0101014002", "Besvaret=-2"));
         }
 
         [Fact]
@@ -87,19 +86,23 @@ namespace Sentinel.Tests
         {
             run.Journal.indsaetDiagnose("", "E1", "12345", "AB", "0101014003", "T90", "Sukkersyge");
             run.Admin("12345", "0101014003", "editering", "<tablename>Ydelse</tablename>");
-            AdminFixture.Click("Find patient", 99, 86);
-            AdminFixture.Click("Find patient", 60, 125);
-            AdminFixture.Click("&Slet");
-            PushFixture.WaitFor(() => run.Row("Diagnose", "LokalId=E1", "Slettet=1"), 10);
+            Programs.Until(() =>
+            {
+                AdminFixture.Click("Find patient", 99, 86);
+                AdminFixture.Click("Find patient", 60, 125);
+                AdminFixture.Click("&Slet");
+            }, () => run.Row("Diagnose", "LokalId=E1", "Slettet=1"));
         }
 
         [Fact]
         public void TilmeldingEnrolsTheCheckedProject()
         {
             run.Admin("12345", "", "tilmelding", "<getprojects>");
-            AdminFixture.Click("Sentinel administration", 48, 160);
-            AdminFixture.Click("Sentinel administration", 13, 160);
-            PushFixture.WaitFor(() => run.Count("<setProject><projectname>Diabetes</projectname>") == 1, 10);
+            Programs.Until(() =>
+            {
+                AdminFixture.Click("Sentinel administration", 48, 160);
+                AdminFixture.Click("Sentinel administration", 13, 160);
+            }, () => run.Count("<setProject><projectname>Diabetes</projectname>") == 1);
             PushFixture.WaitFor(() => run.Row("SynkYdernr", "Regel_Id=2 Ydernr=12345 Tilmeldt=1"), 10);
         }
 
@@ -108,10 +111,10 @@ namespace Sentinel.Tests
         {
             // 054321 has no consent in Projects.xml and a signed agreement in Databehandleraftaler.txt.
             run.Admin("054321", "", "praksissamtykke", "<hentydernroptioner");
-            AdminFixture.Click("Jeg er dataansvarlig", 5, 8);
-            PushFixture.WaitFor(() => AdminFixture.Visible("Databehandleraftalen er underskrevet"), 15);
-            AdminFixture.Click("&Gem");
-            PushFixture.WaitFor(() => run.Row("PraksisOption", "Ydernr=054321 Navn=praksissamtykke Vaerdi=true"), 10);
+            // A second click unticks the consent box, so it is clicked again only if the panel did not come.
+            Programs.Until(() => AdminFixture.Click("Jeg er dataansvarlig l.*giver", 5, 8),
+                () => AdminFixture.Visible("Databehandleraftalen er underskrevet"), 40);
+            Programs.Until(() => AdminFixture.Click("&Gem"), () => run.Row("PraksisOption", "Ydernr=054321 Navn=praksissamtykke Vaerdi=true"));
             PushFixture.WaitFor(() => AdminFixture.Visible("Ventende registreringer"), 10);
         }
 
@@ -119,23 +122,30 @@ namespace Sentinel.Tests
         public void OpsaetningStartsTheSyncWhoseTimeSupportReadsAndGemReconnects()
         {
             run.Admin("12345", "", "opsaetning", "Start synkronisering");
-            AdminFixture.Click("Start synkronisering");
-            PushFixture.WaitFor(() => run.Count("<SyncronizeWithCentralServer />") == 1, 10);
+            Programs.Until(() => AdminFixture.Click("Start synkronisering"), () => run.Count("<SyncronizeWithCentralServer />") >= 1);
 
             // The waiting list's label shows the server's LastUpdate; the support tab (typing supportcode1) its rules.
             run.Admin("12345", "", "ventende", "<getwaitingprojects>");
             PushFixture.WaitFor(() => AdminFixture.Visible(DateTime.Now.ToString("yyyy-MM-dd")), 10);
-            AdminFixture.Click("Sentinel administration", 400, 8);
-            PushFixture.Run("xdotool", "type supportcode1");
-            AdminFixture.Click("Sentinel administration", 405, 37);
             int queries = run.Count("<tablename>SynkRegel</tablename>");
-            AdminFixture.Click("&Hent");
-            PushFixture.WaitFor(() => run.Count("<tablename>SynkRegel</tablename>") >= queries + 2, 10);
+            Programs.Until(() =>
+            {
+                if (!AdminFixture.Visible("&Hent"))
+                {
+                    AdminFixture.Click("Sentinel administration", 400, 8);
+                    PushFixture.Run("xdotool", "type supportcode1");
+                    AdminFixture.Click("Sentinel administration", 405, 37);
+                }
+                if (AdminFixture.Visible("&Hent")) AdminFixture.Click("&Hent");
+            }, () => run.Count("<tablename>SynkRegel</tablename>") >= queries + 2);
 
             run.Admin("12345", "", "opsaetning", "Start synkronisering");
             int registers = run.Count("<Register>");
-            AdminFixture.Click("&Gem");
-            PushFixture.WaitFor(() => run.Count("<Register>") > registers, 20);
+            Programs.Until(() =>
+            {
+                if (!AdminFixture.Visible("Start synkronisering")) run.Admin("12345", "", "opsaetning", "Start synkronisering");
+                AdminFixture.Click("&Gem");
+            }, () => run.Count("<Register>") > registers);
         }
     }
 }

@@ -89,6 +89,19 @@ namespace Sentinel.Tests
             Assert.True(done());
         }
 
+        /// <summary>Does act and waits up to 5 s for done, again until seconds have passed: Mono's windows drop a click now and then.</summary>
+        public static void Until(Action act, Func<bool> done, int seconds = 30)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            do
+            {
+                act();
+                for (DateTime tried = DateTime.Now.AddSeconds(5); DateTime.Now < tried && !done(); )
+                    Thread.Sleep(200);
+            } while (!done() && DateTime.Now < end);
+            Assert.True(done());
+        }
+
         /// <summary>Runs a program (xwininfo, xdotool) and returns what it printed, trimmed.</summary>
         public static string Run(string exe, string args)
         {

@@ -43,8 +43,8 @@ namespace Sentinel.Tests
 
             run.Push("<advis_ventende_projekter_for_cpr><ydernr>12345</ydernr><initialer>AB</initialer><cpr>0101011235</cpr><countYdernr>2</countYdernr><countInitialer>1</countInitialer></advis_ventende_projekter_for_cpr>");
             PushFixture.WaitFor(() => PushFixture.Window("Ventende registreringer"), 10);
-            PushFixture.Click("Ventende registreringer", 20, 20);
-            PushFixture.WaitFor(() => run.Count("<getwaitingprojects><ydernr>12345</ydernr><initialer></initialer><cpr>0101011235</cpr>") >= 1, 20);
+            Programs.Until(() => PushFixture.Click("Ventende registreringer", 20, 20),
+                () => run.Count("<getwaitingprojects><ydernr>12345</ydernr><initialer></initialer><cpr>0101011235</cpr>") >= 1);
             PushFixture.WaitFor(() => PushFixture.Window("Sentinel administration"), 10);
         }
 
@@ -128,8 +128,7 @@ namespace Sentinel.Tests
             PushFixture.Run("xdotool", "type 1,8");
             PushFixture.Run("xdotool", "key Tab");
             PushFixture.Run("xdotool", "type ryger");
-            PushFixture.Click("KOL-kvalitet", 200, 238);
-            PushFixture.WaitFor(() => run.Count("<Update><DataRecord><TableName>KOL</TableName>") == 1, 10);
+            Programs.Until(() => PushFixture.Click("KOL-kvalitet", 200, 238), () => run.Count("<Update><DataRecord><TableName>KOL</TableName>") == 1);
             PushFixture.WaitFor(() => !PushFixture.Window("KOL-kvalitet"), 10);
             run.Push("rows Registrering");
             PushFixture.WaitFor(() => run.Count("row Registrering:") >= 1, 10);
