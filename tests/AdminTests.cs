@@ -57,12 +57,11 @@ namespace Sentinel.Tests
             run.Journal.indsaetDiagnose("", "V1", "12345", "AB", "0101014001", "R95", "KOL");
             PushFixture.WaitFor(() => run.Row("Registrering", "Cpr=0101014001", "Besvaret=0"), 10);
             run.Admin("12345", "0101014001", "ventende", "<cpr>0101014001</cpr><inklikketilmeldte>");
-            PushFixture.WaitFor(() =>
+            Programs.Until(() =>
             {
                 AdminFixture.Click("Filter", 60, 108);
                 AdminFixture.Click("&Udfyld");
-                return run.Count("<edittriggedproject><projektnavn>KOL</projektnavn>") >= 1;
-            }, 10);
+            }, () => run.Count("<edittriggedproject><projektnavn>KOL</projektnavn>") >= 1, 10);
         }
 
         [Fact]

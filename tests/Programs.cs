@@ -96,9 +96,9 @@ namespace Sentinel.Tests
             do
             {
                 act();
-                for (DateTime tried = DateTime.Now.AddSeconds(5); DateTime.Now < tried && !done(); )
-                    Thread.Sleep(200);
-            } while (!done() && DateTime.Now < end);
+                for (DateTime tried = DateTime.Now.AddSeconds(5); DateTime.Now < tried; Thread.Sleep(200))
+                    if (done()) return;
+            } while (DateTime.Now < end);
             Assert.True(done());
         }
 
