@@ -1,3 +1,6 @@
+using System.IO;
+using dk.dalvilix.Util;
+using ReportService;
 using Xunit;
 
 namespace Sentinel.Tests
@@ -7,7 +10,14 @@ namespace Sentinel.Tests
     /// </summary>
     public class JournalFixture : Programs
     {
-        public JournalFixture() : base(9273, 9272) { WaitFor(() => Count("<KeepAlive>") >= 1, 40); }
+        public const int ReportPort = 9274;
+
+        public JournalFixture()
+        {
+            Start(9273, 9272, "", Property(DivUtil.SessionIdServiceUrlPropName, "http://127.0.0.1:" + ReportPort + "/sessionsid.php")
+                + Property(DivUtil.Direkte_linkServiceUrlPropName, "http://127.0.0.1:" + ReportPort + "/direkte_link.php"));
+            WaitFor(() => Count("<KeepAlive>") >= 1, 40);
+        }
 
         /// <summary>The stand-in's rows of the table ("rows" typed on its input).</summary>
         public string[] Rows(string table, int expected)
@@ -40,6 +50,7 @@ namespace Sentinel.Tests
         {
             Assert.Equal(1, journal.systemLogin("Medicare", "forkert-noegle"));
             Assert.Equal(1, journal.systemLogin2("Medicare", "forkert-noegle", "7.1"));
+            Assert.Equal(1, journal.systemLogin("Medicare", ""));
             JournalFixture.WaitFor(() => run.Count("<SystemName><name>Medicare</name><version>7.1</version>") == 1, 10);
         }
 
@@ -90,6 +101,20 @@ namespace Sentinel.Tests
             Assert.Contains("<IkkeTilmeldte><Projekt><Navn>Diabetes</Navn>", projects);
             Assert.Contains("<Kode>30</Kode>", journal.hentData("", "", "12345", "AB", "", "", "", "Hent_Ukendt", 20000));
             Assert.Contains("<Kode>20</Kode>", journal.hentAsynkResultat("", "", "ukendt-id", 100));
+        }
+
+        [Fact]
+        public void TheReportListNamesTheServedReportsAndVisRapportOpensOneForAnEmptyInterfaceToken()
+        {
+            string folder = Path.Combine(JournalFixture.Dir, "Rapporter");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "Diabetes.html"), "<h1>Diabetes</h1>");
+            using (new ReportServer(JournalFixture.ReportPort, folder))
+            {
+                Assert.Contains("<Rapport><Navn>Diabetes</Navn>", journal.hentData("", "", "12345", "AB", "", "", "0101011234", "Hent_Rapport_Liste", 20000));
+                Assert.Equal(0, journal.udfoerKommando("", "", "12345", "AB", "", "", "", "VisRapport?rapportnavn=Diabetes"));
+                JournalFixture.WaitFor(() => JournalFixture.Window("Åbner rapport"), 10);
+            }
         }
 
         [Fact]

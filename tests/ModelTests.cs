@@ -87,7 +87,8 @@ namespace Sentinel.Tests
 
 			foreach (string bad in new[] { null, "", "Vis Rapport", "VisRapport?rapportnavn" })
 			{
-				Assert.Throws<FormatException>(() => SQIToken.Parse(bad));
+				if (!string.IsNullOrWhiteSpace(bad))
+					Assert.Throws<FormatException>(() => SQIToken.Parse(bad));
 				Assert.False(SQIHelper.IsClientRequest("", "", "", "", "", bad) || SQIHelper.IsClientKommando("", "", "", "", "", bad) || SQIHelper.IsServerKommando("", "", "", "", "", bad));
 			}
 			Assert.True(SQIHelper.IsClientRequest("", "", "", "", "", "Hent_Projekter"));

@@ -3581,8 +3581,8 @@ namespace Sentinel
                 }
                 else if (sqiToken.TokenName == Sentinel.Interfaces.SQI.SQIHelper.Hent_Rapport_Liste)
                 {
-                    Sentinel.Interfaces.SQI.SQIHelper.GetDalviLixRapportListe(dbid, ydernr, initialer, cpr);
-                    reply.SetSuccess( Sentinel.Interfaces.SQI.SQIHelper.CreateRapportInfosResponse(asynkId, null, dbid, ydernr, initialer, cpr));
+                    var rapportlist = Sentinel.Interfaces.SQI.SQIHelper.GetDalviLixRapportListe(dbid, ydernr, initialer, cpr);
+                    reply.SetSuccess( Sentinel.Interfaces.SQI.SQIHelper.CreateRapportInfosResponse(asynkId, rapportlist, dbid, ydernr, initialer, cpr));
 
                 }
                 else if (sqiToken.TokenName == Sentinel.Interfaces.SQI.SQIHelper.Hent_Rapport_Info)

@@ -632,6 +632,7 @@ namespace Sentinel {
             // Requests made with this form as owner are cancelled so their callbacks do not run
             // against a closed form.
             Client.getInstance().CancelAllRequests(this, null);
+            if (checkPreviewTimer != null) checkPreviewTimer.Stop();
         }
 
         private static void UpdateRedigeringsSelection(ListView lv, Button sletbtn, Button gendanbtn) {

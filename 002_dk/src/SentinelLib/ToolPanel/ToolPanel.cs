@@ -33,6 +33,8 @@ namespace SentinelLib.ToolPanel
 					StartPosition = FormStartPosition.Manual, AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink };
 				list = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink };
 				form.Controls.Add(list);
+				// The form grows to its tools' texts after they are placed; placed again once its size is set.
+				form.SizeChanged += (s, e) => DoInToolThread(Place);
 			});
 		}
 

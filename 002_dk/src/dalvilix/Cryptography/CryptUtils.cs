@@ -122,6 +122,10 @@ namespace dk.dalvilix.Cryptography
 			{
 				return false;
 			}
+			catch(IndexOutOfRangeException)   // Mono's answer to an empty signature
+			{
+				return false;
+			}
 		}
 
 		/// <summary>

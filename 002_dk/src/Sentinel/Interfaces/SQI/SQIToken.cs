@@ -24,10 +24,15 @@ namespace Sentinel.Interfaces.SQI
 			TokenName = name;
 		}
 
-		/// <exception cref="FormatException">text is no token (also null or empty)</exception>
+		SQIToken() { }
+
+		/// <summary>Null, empty or blank text is a token with no name and no parameters.</summary>
+		/// <exception cref="FormatException">other text that is no token</exception>
 		public static SQIToken Parse(string text)
 		{
 			text = (text ?? "").Trim();
+			if (text == "")
+				return new SQIToken();
 			int q = text.IndexOf('?');
 			SQIToken t = new SQIToken(q < 0 ? text : text.Substring(0, q));
 			if (q >= 0)
