@@ -18,6 +18,18 @@ namespace dk.dalvilix.Status
 		static GuiExecuterThread gui;
 		static Form current;
 
+		/// <summary>
+		/// Application.Exit closes every form, this thread's invoke form too, from the thread that calls it, and
+		/// under Mono this loop then never ends: Application.ApplicationExit (the tray icon's cleanup) stays away
+		/// and the icon's finalizer stalls the process's end for 40 s. Told of that close, the loop ends itself.
+		/// </summary>
+		class Ender : IGuiExecuterCallback
+		{
+			readonly GuiExecuterThread gui;
+			public Ender(GuiExecuterThread gui) { this.gui = gui; }
+			public void closing() { gui.BeginInvoke(new Action(Application.ExitThread)); }
+		}
+
 		class Toast : Form
 		{
 			protected override bool ShowWithoutActivation { get { return true; } }
@@ -66,6 +78,7 @@ namespace dk.dalvilix.Status
 				// thread does not keep the process alive.
 				g.TheThread.IsBackground = true;
 				g.BeginInvoke(new Action(() => g.Enabled = false));
+				g.setCallback(new Ender(g));
 			});
 			gui.AsyncExec(() =>
 			{
