@@ -39,4 +39,20 @@ namespace Sentinel.Tests
             WaitFor(() => again.Count("<KeepAlive>") >= 1, 20);
         }
     }
+
+    /// <summary>
+    /// Client.exe with UseSocketConnection Yes, reaching the stand-in over dk's socket transport (its port + 10).
+    /// </summary>
+    [Collection("Client.exe")]
+    public class SocketClientTests : Programs
+    {
+        public SocketClientTests() { Start(9381, 9380, "", Property("UseSocketConnection", "Yes")); }
+
+        [Fact]
+        public void SocketTransportRegistersAndKeepsAlive()
+        {
+            WaitFor(() => Server.Count("<Register>") == 1, 30);
+            WaitFor(() => Server.Count("<KeepAlive>") >= 1, 30);
+        }
+    }
 }

@@ -1,11 +1,13 @@
 // Stand-in for the clinic's local Sentinel server, which is not part of this repository and is not
-// rebuilt here. It serves dk.dll's IServerInterface over HTTP remoting on 127.0.0.1, prints every
+// rebuilt here. It serves dk.dll's IServerInterface over HTTP remoting on 127.0.0.1 (and over dk's
+// socket transport, RemotingServer, on the port + 10), prints every
 // command it gets, answers what the client needs to start and stay connected, and pushes each line
 // of XML typed on its standard input to the registered clients. Given ydernumre after the port, it answers
 // the client's search for its server (Discovery.cs).
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Net;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Http;
@@ -16,6 +18,7 @@ using dk.dalvilix.Util;
 using dk.welvelio.Communication;
 using dk.welvelio.Log;
 using dk.welvelio.Property;
+using dk.welvelio.Sockets.Remoting;
 
 namespace LocalServer
 {
@@ -102,6 +105,9 @@ namespace LocalServer
             RemotingConfiguration.ApplicationName = "SentinelLocalServer";
             ServerInterface server = new ServerInterface();
             RemotingServices.Marshal(server, "ServerInterface");
+            RemotingServer socketServer = new RemotingServer(new IPEndPoint(IPAddress.Loopback, port + 10));
+            socketServer.Publish(server, "ServerInterface");
+            socketServer.Start();
             Console.WriteLine("SentinelLocalServer listening on 127.0.0.1:" + port);
             if (args.Length > 1) Discovery.Start(port, args[1]);
             string line;
