@@ -11,7 +11,7 @@ namespace Sentinel.Tests
     /// </summary>
     public class DiscoveryTests : Programs
     {
-        const int ClientPort = 9250, PortA = 9251, PortB = 9261;
+        const int ClientPort = 9250, PortA = 9251, PortB = 9281;
 
         Started StartServer(int port, string ydernumre)
         {
