@@ -26,8 +26,7 @@ namespace SentinelLib.ToolPanel
 		{
 			thread = GuiExecuterThread.StartSync(ge =>
 			{
-				// Under Mono, Stop does not end the loop of the (disabled) invoke form, so Dispose ends it with
-				// ExitThread; a loop left running keeps Application.ApplicationExit (the tray icon's cleanup) away.
+				// A background thread does not keep the process alive.
 				ge.TheThread.IsBackground = true;
 				form = new Form { Text = "Sentinel", FormBorderStyle = FormBorderStyle.FixedToolWindow, ShowInTaskbar = false, TopMost = true,
 					StartPosition = FormStartPosition.Manual, AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink };
@@ -86,7 +85,8 @@ namespace SentinelLib.ToolPanel
 
 		public void Dispose()
 		{
-			thread.SyncExec(() => { form.Dispose(); thread.Enabled = false; Application.ExitThread(); });
+			thread.SyncExec(() => form.Dispose());
+			thread.Stop();
 		}
 	}
 }

@@ -68,11 +68,12 @@ namespace dk.dalvilix.GUI
         public void Stop()
         {
             // Runs on the executer thread. The form is hidden first because InvokeForm refuses to
-            // close while visible, and the close is what ends Application.Run.
+            // close while visible; ExitThread closes it and ends Application.Run (under Mono, the
+            // close alone leaves the loop running).
             SyncExec(() =>
             {
                 Enabled = false;
-                invokeform.Close();
+                System.Windows.Forms.Application.ExitThread();
             });
         }
     }
