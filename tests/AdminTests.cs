@@ -29,12 +29,12 @@ namespace Sentinel.Tests
             Thread.Sleep(1500);
         }
 
-        /// <summary>Clicks at x, y inside the newest visible window whose name starts with name.</summary>
+        /// <summary>Clicks at x, y inside the newest visible window whose name starts with name (none if it closed meanwhile).</summary>
         public static new void Click(string name, int x = 10, int y = 10)
         {
             WaitFor(() => Visible(name), 10);
-            string id = Run("xdotool", "search --onlyvisible --name \"^" + name + "\"").Split('\n').Last(l => l.Length > 0);
-            Run("xdotool", "mousemove --window " + id + " " + x + " " + y + " click 1");
+            string id = Run("xdotool", "search --onlyvisible --name \"^" + name + "\"").Split('\n').LastOrDefault(l => l.Length > 0);
+            if (id != null) Run("xdotool", "mousemove --window " + id + " " + x + " " + y + " click 1");
             Thread.Sleep(500);
         }
 
