@@ -11,6 +11,7 @@ namespace dk.dalvilix.GUI
     public class GuiExecuterThread : GuiExecuter
     {
         public Thread TheThread { get; private set; }
+        ApplicationContext context;
 
         /// <summary>
         /// This runs on the new thread, so the hidden form and the thread instance belong to that
@@ -37,7 +38,7 @@ namespace dk.dalvilix.GUI
                     // Reported before Application.Run, so callers can use the executer while the
                     // loop runs.
                     result.SetSuccess(ge);
-                    System.Windows.Forms.Application.Run(ge.invokeform);
+                    System.Windows.Forms.Application.Run(ge.context = new ApplicationContext(ge.invokeform));
                 }
                 catch (Exception exc)
                 { result.SetFailure(exc); }
@@ -75,6 +76,15 @@ namespace dk.dalvilix.GUI
                 Enabled = false;
                 System.Windows.Forms.Application.ExitThread();
             });
+        }
+
+        /// <summary>
+        /// Runs on the executer thread and ends its loop without closing its forms, so unlike Stop it needs no
+        /// lock that Application.Exit holds while it closes every form.
+        /// </summary>
+        internal void ExitLoop()
+        {
+            context.ExitThread();
         }
     }
 }

@@ -21,13 +21,15 @@ namespace dk.dalvilix.Status
 		/// <summary>
 		/// Application.Exit closes every form, this thread's invoke form too, from the thread that calls it, and
 		/// under Mono this loop then never ends: Application.ApplicationExit (the tray icon's cleanup) stays away
-		/// and the icon's finalizer stalls the process's end for 40 s. Told of that close, the loop ends itself.
+		/// and the icon's finalizer stalls the process's end for 40 s. Told of that close, the loop ends itself, and
+		/// Exit waits (at most a second) until it has: Exit then destroys the invoke form's window, and a quit sent
+		/// to it later is dropped once that window is gone.
 		/// </summary>
 		class Ender : IGuiExecuterCallback
 		{
 			readonly GuiExecuterThread gui;
 			public Ender(GuiExecuterThread gui) { this.gui = gui; }
-			public void closing() { gui.BeginInvoke(new Action(Application.ExitThread)); }
+			public void closing() { gui.BeginInvoke(new Action(gui.ExitLoop)).AsyncWaitHandle.WaitOne(1000); }
 		}
 
 		class Toast : Form
