@@ -116,12 +116,12 @@ namespace Sentinel.Tests
 
         public static bool Window(string title) { return Windows().Contains("\"" + title); }
 
-        /// <summary>Clicks the newest window of that title at x, y inside it.</summary>
+        /// <summary>Clicks the newest window of that title at x, y inside it (none if it closed meanwhile).</summary>
         public static void Click(string title, int x, int y)
         {
             WaitFor(() => Window(title), 10);
-            string id = Run("xdotool", "search --name \"^" + title + "$\"").Split('\n').First(l => l.Length > 0);
-            Run("xdotool", "mousemove --window " + id + " " + x + " " + y + " click 1");
+            string id = Run("xdotool", "search --name \"^" + title + "$\"").Split('\n').FirstOrDefault(l => l.Length > 0);
+            if (id != null) Run("xdotool", "mousemove --window " + id + " " + x + " " + y + " click 1");
             Thread.Sleep(300);
         }
 
