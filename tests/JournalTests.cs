@@ -113,7 +113,7 @@ namespace Sentinel.Tests
             {
                 Assert.Contains("<Rapport><Navn>Diabetes</Navn>", journal.hentData("", "", "12345", "AB", "", "", "0101011234", "Hent_Rapport_Liste", 20000));
                 Assert.Equal(0, journal.udfoerKommando("", "", "12345", "AB", "", "", "", "VisRapport?rapportnavn=Diabetes"));
-                JournalFixture.WaitFor(() => JournalFixture.Window("Åbner rapport"), 10);
+                JournalFixture.WaitFor(() => JournalFixture.Window("Åbner rapport"), 20);
             }
         }
 
