@@ -105,6 +105,15 @@ namespace Sentinel.Tests
             rr.CancelAllRequests(admin, new TimeoutException("lukket"));
             Assert.Equal("lukket", Assert.Throws<TimeoutException>(() => a.Result).Message);
             Assert.False(other.AsyncWaitHandle.WaitOne(0));
+
+            IAsyncRes<XmlDocument> closed = rr.MakeRequest(ComUtil.makeSimpleCommand("query"), admin);
+            bool ran = false;
+            closed.OnFinished((s, r, e) => ran = true);
+            rr.CancelAllRequests(admin, null);
+            XmlDocument late = ComUtil.makeSimpleCommand("query");
+            late.DocumentElement.SetAttribute(XmlRequestResponse.RequestIdAttribute, posted[3].DocumentElement.GetAttribute(XmlRequestResponse.RequestIdAttribute));
+            Assert.True(rr.HandleResponse(late));
+            Assert.False(ran || closed.AsyncWaitHandle.WaitOne(0));
         }
 
         [Fact]

@@ -55,12 +55,17 @@ namespace dk.dalvilix.Job
 		}
 
 		/// <summary>
-		/// Fails every pending request made with this context.
+		/// Ends every pending request made with this context: with an error, they fail with it; with
+		/// none, they are dropped and none of their callbacks runs (a later reply is dropped too).
 		/// </summary>
 		public void CancelAllRequests(object context, Exception error)
 		{
 			List<string> ids;
-			lock(pending) ids = pending.Where(kv => Equals(kv.Value.Context, context)).Select(kv => kv.Key).ToList();
+			lock(pending)
+			{
+				ids = pending.Where(kv => Equals(kv.Value.Context, context)).Select(kv => kv.Key).ToList();
+				if(error == null) ids.ForEach(id => pending.Remove(id));
+			}
 			foreach(string id in ids) Settle(id, null, error);
 		}
 
