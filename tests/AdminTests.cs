@@ -81,9 +81,10 @@ namespace Sentinel.Tests
         }
 
         [Fact]
-        public void EditeringDeletesTheSelectedDiagnosis()
+        public void EditeringDeletesTheSelectedDiagnosisAndService()
         {
             run.Journal.indsaetDiagnose("", "E1", "12345", "AB", "0101014003", "T90", "Sukkersyge");
+            run.Journal.indsaetYdelse("", "E2", "12345", "AB", "0101014003", "0101", "Konsultation");
             run.Admin("12345", "0101014003", "editering", "<tablename>Ydelse</tablename>");
             Programs.Until(() =>
             {
@@ -91,6 +92,12 @@ namespace Sentinel.Tests
                 AdminFixture.Click("Find patient", 60, 125);
                 AdminFixture.Click("&Slet");
             }, () => run.Row("Diagnose", "LokalId=E1", "Slettet=1"));
+            Programs.Until(() =>
+            {
+                AdminFixture.Click("Find patient", 341, 86);
+                AdminFixture.Click("Find patient", 60, 125);
+                AdminFixture.Click("&Slet");
+            }, () => run.Row("Ydelse", "LokalId=E2", "Slettet=1"));
         }
 
         [Fact]

@@ -70,6 +70,11 @@ namespace Sentinel.Tests
             Assert.False(File.Exists(Path.Combine(dir + "_tmp", "Client_1.2.3.zip")));
             Assert.False(File.Exists(Path.Combine(dir, "new.txt")));
             Assert.Null(Stored("UpdateClientErrornum"));
+
+            // Stopped, the service handles no more signals.
+            File.WriteAllText(Path.Combine(dir, "new.txt"), "");
+            Thread.Sleep(6500);
+            Assert.True(File.Exists(Path.Combine(dir, "new.txt")));
         }
 
         [Fact]

@@ -43,6 +43,21 @@ namespace Sentinel.Tests
         }
 
         [Fact]
+        public void PacketRefusedPartwayIsReportedAsAFailedDownload()
+        {
+            string zip = Path.Combine(work, "updates", "Client_1.0.1.zip");
+            File.WriteAllBytes(zip, new byte[5000]);
+            // Once the zip is gone the stand-in answers its packets with value 1.
+            new Thread(() => { while (Server == null || Count("<getClientPacket>") == 0) Thread.Sleep(20); File.Delete(zip); }) { IsBackground = true }.Start();
+
+            string status = Status(Property("UpdateBlockSize", 10) + Property("UpdateRetryCommunicate", 2)
+                + Property("UpdateRetryWaitCommunicate", 100), "<event>Client download</event>");
+
+            Assert.Contains("<success>false</success>", status);
+            Assert.False(File.Exists(Path.Combine(work, "clients", "new.txt")));
+        }
+
+        [Fact]
         public void StoredServiceErrorIsReportedAndClearedAndNoNewerVersionDownloadsNothing()
         {
             File.WriteAllBytes(Path.Combine(work, "updates", "Client_1.0.0.zip"), new byte[10]);

@@ -24,6 +24,7 @@ namespace UpdateClientService
 		private static bool ishandlingupdate = false;
 		private const string SIGNAL_FILE = "new.txt";
 		private const string DIR_TEMP = "_tmp";
+		private FileSystemWatcher watcher;
 
 		/// <summary>
 		/// Constructor- kaldes fra singleton getInstance() metoden
@@ -100,7 +101,7 @@ namespace UpdateClientService
 			}
 			
 			// Now start listening for FileSystemEvents on the signalfile
-			FileSystemWatcher watcher = new FileSystemWatcher();
+			watcher = new FileSystemWatcher();
 			watcher.Path = destRootDir;
 			
 			// Watch for changes in LastAccess and LastWrite times, and the renaming of files or directories. 
@@ -320,6 +321,7 @@ namespace UpdateClientService
 					{
 						Logs.doTryLog("moveZipFile: " + ex.Message, LogSeverity.Warning);
 						setStatus(24, (tempFilename2 != null ? tempFilename2 : "null") + ": " + ex.ToString());
+						return false;
 					}
 				}
 
@@ -395,6 +397,8 @@ namespace UpdateClientService
 		/// </summary>
 		public void shutdown() 
 		{
+			if (watcher != null)
+				watcher.Dispose();
 			Logs.doTryLog("Client UpdateService er lukket ned", LogSeverity.Info);
 		}
 	}

@@ -84,12 +84,12 @@ namespace Sentinel
 					{
 						// Consent is not known yet. The options are fetched and this method
 						// returns without showing the window. SetYdernrOptioner then fills in
-						// praksissamtykke and calls ReShow again. A failed fetch is ignored, so
+						// praksissamtykke and calls ReShow again. A failed fetch is shown, and
 						// the window stays hidden.
 						if (!singleton.praksissamtykke.HasValue)
 						{
 							singleton.client.HentYdernrOptioner(singleton.Ydernr, singleton).OnSuccess(
-								(o, r) => { SetYdernrOptioner(r); }).OnError((o, e) => { });
+								(o, r) => { SetYdernrOptioner(r); }).OnError((o, e) => { dk.dalvilix.Status.StatusPopup.ShowError("Fejl", "Kunne ikke hente praksisoptioner"); });
 							return;
 						}
 						else
@@ -119,6 +119,7 @@ namespace Sentinel
 								singleton.vis_Rediger_tabcontrol_R.Controls.Add(singleton.diagnose_tabpage_R);
 								singleton.vis_Rediger_tabcontrol_R.Controls.Add(singleton.medicin_tabpage_R);
 								singleton.vis_Rediger_tabcontrol_R.Controls.Add(singleton.laboratorievaerdi_tabpage_R);
+								singleton.vis_Rediger_tabcontrol_R.Controls.Add(singleton.ydelses_tabpage_R);
 								singleton.ClientAdministrationTabControl.TabPages.Add(singleton
 									.VisningOgAendringsTabPage);
 								singleton.ClientAdministrationTabControl.Controls.Add(singleton

@@ -253,7 +253,7 @@ namespace Sentinel {
 
             string pYdernr = Ydernr;
             string pPraksisIni = cbVisKunEgne_R.Checked ? Initialer : null;
-            string pCpr = Cpr.normalizeCPR(textBoxCprNr_R.Text.Trim());
+            string pCpr = textBoxCprNr_R.TextLength > 0 ? Cpr.normalizeCPR(textBoxCprNr_R.Text.Trim()) : null;
             bool inklSlettede = cbSlettet_R.Checked;
 
             Client.getInstance().GetPatientRecords("Diagnose", -1, "Opdateret", pYdernr, pPraksisIni, pCpr, inklSlettede, this).OnSuccess((s, r) => {
@@ -851,13 +851,13 @@ Er du sikker på at du vil melde ydernummeret fra Sentinel?",
 
         void updateRegler() {
             // The lists are cleared before the two queries, so stale rules are not shown while the
-            // replies are pending. Errors leave the lists empty.
+            // replies are pending. Errors leave the lists empty and are shown.
             RegelDescriptionTextBox.Clear();
             MuligeReglerListView.Clear();
             TilmeldteReglerListView.Clear();
             if (!string.IsNullOrEmpty(Ydernr)) {
-                client.QueryRegler(Ydernr, false, this).OnSuccess((o, r)=>{ SetMuligeRegler(r); }).OnError((o, e)=>{ });
-                client.QueryRegler(Ydernr, true, this).OnSuccess((o, r)=>{ SetTilmeldteRegler(r); }).OnError((o, e)=>{ });
+                client.QueryRegler(Ydernr, false, this).OnSuccess((o, r)=>{ SetMuligeRegler(r); }).OnError((o, e)=>{ StatusPopup.ShowError("Fejl", "Kunne ikke hente mulige regler"); });
+                client.QueryRegler(Ydernr, true, this).OnSuccess((o, r)=>{ SetTilmeldteRegler(r); }).OnError((o, e)=>{ StatusPopup.ShowError("Fejl", "Kunne ikke hente tilmeldte regler"); });
             }
         }
     }

@@ -342,8 +342,9 @@ namespace Sentinel
     public void InvertIcon()
     {
         // Flips only the inverted flag and keeps the current state; the blink timer calls this
-        // once per second.
-        SwitchIcon(currentIcon, !currentIconInv);
+        // once per second. The lock keeps a state set meanwhile from being overwritten.
+        lock (this)
+            SwitchIcon(currentIcon, !currentIconInv);
     }
 
     public void SwitchIcon(bool inv)
@@ -357,6 +358,7 @@ namespace Sentinel
 
     public void SwitchIcon(SentinelIcon sicon, bool inv)
     {
+        lock (this)
         try
         {
             if (ni != null)

@@ -241,7 +241,7 @@ namespace Sentinel
                                 txt = XmlUtil.Value(resDoc.DocumentElement, "packet", "");
                             }
 
-                            buf = Convert.FromBase64String(txt);
+                            buf = res == 0 ? Convert.FromBase64String(txt) : null;
                         }
                         catch (Exception)
                         {
