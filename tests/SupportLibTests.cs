@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Xml;
@@ -135,6 +136,20 @@ namespace Sentinel.Tests
             cpr = "310299-1235";
             Cpr.decodecpr(ref cpr, ref birth, ref sex, false);
             Assert.Equal(new DateTime(2020, 12, 31), birth);
+        }
+
+        [Fact]
+        public void TryCopyFileSaysTrueAfterACopyAndFileBlockedSeesAFileHeldOpen()
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+            string src = Path.Combine(dir, "a.dll");
+            File.WriteAllText(src, "x");
+            Assert.True(FileUtil.TryCopyFile(dir, Directory.CreateDirectory(Path.Combine(dir, "b")).FullName, "a.dll"));
+            Assert.True(FileUtil.TryCopyFile(src, Path.Combine(dir, "c.dll")));
+            Assert.False(FileUtil.FileBlocked(dir, "a.dll"));
+            using (new FileStream(src, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                Assert.True(FileUtil.FileBlocked(dir, "a.dll"));
+            Directory.Delete(dir, true);
         }
 
         [Fact]

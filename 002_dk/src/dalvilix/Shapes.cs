@@ -100,19 +100,19 @@ namespace dk.dalvilix
         }
 
         /// <summary>
-        /// Inverse of the radius/3 inset on both sides: 2*radius/3 in total, with integer division.
+        /// Inverse of the radius/3 inset on both sides: 2*(radius/3) in total, with integer division.
         /// Example: radius 9 adds 6.
         /// </summary>
         public static Size RoundRectOuterSize(Size innersize, int radius)
         {
-            int d = (2 * radius) / 3;
+            int d = 2 * (radius / 3);
             
             return new Size(innersize.Width + d, innersize.Height + d);
         }
 
         public static Size RoundRectInnerSize(Size outersize, int radius)
         {
-            int d = (2 * radius) / 3;
+            int d = 2 * (radius / 3);
 
             return new Size(outersize.Width - d, outersize.Height - d);
         }

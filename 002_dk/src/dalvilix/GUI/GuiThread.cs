@@ -74,10 +74,11 @@ namespace dk.dalvilix.GUI
         {
             lock (this)
             {
-                if (null == MainForm) return;
-                MainForm.Executer().SyncExec(() =>
+                Form form = MainForm;
+                if (null == form) return;
+                form.Executer().SyncExec(() =>
                 {
-                    MainForm.Close();
+                    form.Close();
                 });
             }
         }

@@ -16,11 +16,11 @@ namespace dk.dalvilix.Job
 
 			// must do ... otherwise Result will not wakeup and 
 			// so no one will fetch this result ...
-			asyncWaitHandle.Set();
-			
+			AsyncResEventHandler<T> subscribers;
+			lock(this) { asyncWaitHandle.Set(); subscribers = f; }
 
 			// Subscribers run on the thread that reports the result.
-			if(null != f) f(this, result, error);
+			if(null != subscribers) subscribers(this, result, error);
 		}
 
 		public AsyncRes<T> SetSuccess(T result)
@@ -39,13 +39,14 @@ namespace dk.dalvilix.Job
 		{
 			add 
 			{
-				f += value; 
+				bool isSet;
+				lock(this) { f += value; isSet = asyncWaitHandle.IsSet; }
 				// A subscriber added after completion is called at once, so late subscribers still
 				// get the result.
-				if(asyncWaitHandle.IsSet)
+				if(isSet)
 					value(this, result, error);	//if result already reported directly call event to new added callback
 			}
-			remove { f -= value; }
+			remove { lock(this) f -= value; }
 		}
 
 

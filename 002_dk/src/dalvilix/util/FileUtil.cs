@@ -252,8 +252,7 @@ namespace dk.dalvilix.Util
         }
 
         /// <summary>
-        /// Returns false on every path, including after a successful copy. Callers therefore cannot
-        /// use the result to detect success.
+        /// Returns true after a successful copy and false on every other path.
         /// </summary>
         public static bool TryCopyFile(string srcDir, string destDir, string filename, bool overwrite = false)
         {
@@ -274,6 +273,7 @@ namespace dk.dalvilix.Util
 
                 var fi = new FileInfo(srcfilename);
                 fi.CopyTo(destfilename, overwrite);
+                return true;
             }
             catch (Exception)
             {
@@ -283,7 +283,7 @@ namespace dk.dalvilix.Util
         }
 
         /// <summary>
-        /// Returns false on every path, including after a successful copy.
+        /// Returns true after a successful copy and false on every other path.
         /// </summary>
         public static bool TryCopyFile(string srcfilename, string destfilename, bool overwrite = false)
         {
@@ -295,6 +295,7 @@ namespace dk.dalvilix.Util
 
                 var fi = new FileInfo(srcfilename);
                 fi.CopyTo(destfilename, overwrite);
+                return true;
             }
             catch (Exception)
             {
@@ -333,10 +334,8 @@ namespace dk.dalvilix.Util
         }
 
         /// <summary>
-        /// Copies the file to a sibling with the .testblock extension and back over itself. Because
-        /// TryCopyFile always returns false, the &amp;&amp; stops after the first copy and this
-        /// method returns false for any file that exists. The temporary copy is removed in every
-        /// case.
+        /// Copies the file to a sibling with the .testblock extension and back over itself, and
+        /// returns true when either copy fails. The temporary copy is removed in every case.
         /// </summary>
         static bool FileBlocked(string filepath)
         {
@@ -345,7 +344,7 @@ namespace dk.dalvilix.Util
                 return false;
             try
             {
-                return TryCopyFile(filepath, testfile, true) && TryCopyFile(testfile, filepath, true);
+                return !(TryCopyFile(filepath, testfile, true) && TryCopyFile(testfile, filepath, true));
             }
             finally
             {
@@ -355,7 +354,7 @@ namespace dk.dalvilix.Util
         }
 
         /// <summary>
-        /// Returns false on every path, even after a successful delete.
+        /// Returns true after a successful delete and false on every other path.
         /// </summary>
         public static bool TryDeleteFile(string path)
         {
@@ -365,6 +364,7 @@ namespace dk.dalvilix.Util
                         return false;
 
                     File.Delete(path);
+                    return true;
                 }
                 catch (Exception)
                 {
@@ -396,7 +396,7 @@ namespace dk.dalvilix.Util
         public static void CreateFolder(string path)
         {
             var parent = Directory.GetParent(path);
-            if (!parent.Exists)
+            if (parent != null && !parent.Exists)
             {
                 CreateFolder(parent.FullName);
             }

@@ -14,8 +14,8 @@ namespace dk.dalvilix.Util
         private const uint SWP_NOACTIVATE = 0x0010;
 
         [DllImport("user32.dll", EntryPoint = "SetWindowPos")]
-        static extern bool SetWindowPos(int hWnd,
- int hWndInsertAfter, int X, int Y, int cx, int cy, uint uFlags);
+        static extern bool SetWindowPos(IntPtr hWnd,
+ IntPtr hWndInsertAfter, int X, int Y, int cx, int cy, uint uFlags);
         [DllImport("user32.dll", EntryPoint = "ShowWindow")]
         private static extern bool ShowWindow(IntPtr hWnd, int nCmdShow);
 
@@ -26,7 +26,7 @@ namespace dk.dalvilix.Util
         public static void ShowInactiveTopmost(Form frm)
         {
             ShowWindow(frm.Handle, SW_SHOWNOACTIVATE);
-            SetWindowPos(frm.Handle.ToInt32(), HWND_TOPMOST,
+            SetWindowPos(frm.Handle, new IntPtr(HWND_TOPMOST),
             frm.Left, frm.Top, frm.Width, frm.Height,
             SWP_NOACTIVATE);
         }
