@@ -86,6 +86,12 @@ namespace Sentinel.Tests
         }
 
         [Fact]
+        public void NewTakesANullArgument()
+        {
+            Assert.Equal(new DictionaryEntry("k", null), Run("", "<New><Type>System.Collections.DictionaryEntry</Type>k<Null/></New>"));
+        }
+
+        [Fact]
         public void UnknownElementNameIsAMemberThatNeedsAnObject()
         {
             Exception e = Assert.Throws<Exception>(() => Run("", "<Frobnicate/>"));

@@ -39,8 +39,11 @@ namespace dk.dalvilix.Script.XmlScript
         internal override void AsString(IndentedTextWriter w, ToStringOptions options, IDictionary context)
         {
             this[0].AsString(w, options, context);
-            w.Write(" * ");
-            this[1].AsString(w, options, context);
+            for (int i = 1; i < Operands.Count; i++)
+            {
+                w.Write(" * ");
+                this[i].AsString(w, options, context);
+            }
         }
 
         protected override IEnumerable<string> GetNames()
@@ -92,6 +95,13 @@ namespace dk.dalvilix.Script.XmlScript
 
         internal override void AsString(IndentedTextWriter w, ToStringOptions options, IDictionary context)
         {
+            if (Operands.Count < 2)
+            {
+                w.Write("-(");
+                this[0].AsString(w, options, context);
+                w.Write(")");
+                return;
+            }
             this[0].AsString(w, options, context);
             w.Write(" - ");
             this[1].AsString(w, options, context);
@@ -317,7 +327,7 @@ namespace dk.dalvilix.Script.XmlScript
         {
             this[0].AsString(w, options, context);
             w.Write(".");
-            this[1].AsString(w, options, context);
+            w.Write(getmethodname(context));
             w.Write("(");
             bool f = true;
             for (int i = getparamstart(context); i < Operands.Count; i++)

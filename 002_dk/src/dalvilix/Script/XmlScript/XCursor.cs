@@ -136,7 +136,7 @@ namespace dk.dalvilix.Script.XmlScript
 
 		internal override void AsString(IndentedTextWriter w, ToStringOptions options, IDictionary context)
 		{
-			w.Write("new Cursor('" + Value + "')");
+			w.Write("new Cursor('" + Name + "')");
 		}
 
 		/// <summary>

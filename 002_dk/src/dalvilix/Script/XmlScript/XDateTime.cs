@@ -40,11 +40,11 @@ namespace dk.dalvilix.Script.XmlScript
 		internal override void AsString(IndentedTextWriter w, ToStringOptions options, IDictionary context)
 		{
 			var val = (DateTime)Val;
-			// The format string fills in digits, e.g. 2020-03-05 14:07:09.123 becomes new
-			// Date(2020,03,05,14,07,09,123); the month is not shifted to a zero-based month.
-			w.Write(val.ToString(jsCreateDateFormat));
+			// The format string fills in numbers, e.g. 2020-03-05 14:07:09.123 becomes new
+			// Date(2020,2,5,14,7,9,123); the month is shifted to a zero-based month.
+			w.Write(string.Format(jsCreateDateFormat, val.Year, val.Month - 1, val.Day, val.Hour, val.Minute, val.Second, val.Millisecond));
 		}
 
-		static string jsCreateDateFormat = "new Date(yyyy,MM,dd,HH,mm,ss,fff)";
+		static string jsCreateDateFormat = "new Date({0},{1},{2},{3},{4},{5},{6})";
 	}
 }

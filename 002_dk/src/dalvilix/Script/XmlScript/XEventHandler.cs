@@ -41,23 +41,24 @@ namespace dk.dalvilix.Script.XmlScript
 		/// </summary>
 		public void handleevent(object sender, EventArgs e, IDictionary context)
 		{
+			object sender_bak = context[senderargname];
+			object eventargs_bak = context[eventargsname];
 			try
 			{
-				object sender_bak = context[senderargname];
-				object eventargs_bak = context[eventargsname];
 				context[senderargname] = sender;
 				context[eventargsname] = e;
 				foreach (object o in Operands)
 				{			
 					((XFunction)o).Get(context);
 				}
-				context[senderargname] = sender_bak;
-				context[eventargsname] = eventargs_bak;
 			}
 			catch (Exception)
 			{}
 			finally
-			{}
+			{
+				context[senderargname] = sender_bak;
+				context[eventargsname] = eventargs_bak;
+			}
 		}					                      
 		
 		protected override object getvalue(IDictionary context)

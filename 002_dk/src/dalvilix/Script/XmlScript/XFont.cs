@@ -46,7 +46,7 @@ namespace dk.dalvilix.Script.XmlScript
 
 		internal override void AsString(IndentedTextWriter w, ToStringOptions options, IDictionary context)
 		{
-			w.Write("new Font(" + Value + ")");
+			w.Write("new Font('" + System.Linq.Enumerable.First(GetHardCodedOperands()) + "')");
 		}
 
 		override protected IEnumerable<object> GetHardCodedOperands()

@@ -16,7 +16,8 @@ using Microsoft.CSharp;
 namespace dk.dalvilix.Script.XmlScript
 {
 	/// <summary>
-	/// Image literal carried as base64 of the image bytes in the image's own raw format.
+	/// Image literal carried as base64 of the image bytes in the image's own raw format (PNG for an
+	/// image made in memory).
 	/// </summary>
 	public class XImage : XConstant<Image>
 	{
@@ -41,8 +42,9 @@ namespace dk.dalvilix.Script.XmlScript
 		override protected IEnumerable<object> GetHardCodedOperands()
 		{
 			MemoryStream mem = new MemoryStream();
-			// Saving in RawFormat keeps the original encoding, e.g. PNG stays PNG.
-			Value.Save(mem, Value.RawFormat);
+			// Saving in RawFormat keeps the original encoding, e.g. PNG stays PNG; an image made in
+			// memory has no encoder for its raw format and is saved as PNG.
+			Value.Save(mem, Value.RawFormat.Equals(System.Drawing.Imaging.ImageFormat.MemoryBmp) ? System.Drawing.Imaging.ImageFormat.Png : Value.RawFormat);
 			string str = Convert.ToBase64String(mem.ToArray());
 			yield return str;
 		}

@@ -41,8 +41,8 @@ namespace dk.dalvilix.Script.XmlScript
 		}
 		/// <summary>
 		/// Objects that provide their own scripting constructor take precedence. Otherwise the
-		/// constructor is matched by the exact runtime types of the arguments, and the result is
-		/// null when none matches.
+		/// constructor is matched by the exact runtime types of the arguments (object for a null
+		/// one), and the result is null when none matches.
 		/// </summary>
 		protected override object getvalue(IDictionary context)
 		{
@@ -68,7 +68,7 @@ namespace dk.dalvilix.Script.XmlScript
 				ArrayList argtypes = new ArrayList();
 				foreach (object arg in args)
 				{
-					argtypes.Add(arg.GetType());
+					argtypes.Add(arg == null ? typeof(object) : arg.GetType());
 				}
 				Type[] targs = (Type[])argtypes.ToArray(typeof(Type));
 				

@@ -35,9 +35,9 @@ namespace dk.dalvilix.Script.XmlScript
 
         internal override void AsString(IndentedTextWriter w, ToStringOptions options, IDictionary context)
         {
-            // The value is wrapped in single quotes without escaping, so a quote inside the text
-            // ends up unbalanced in the output.
-            w.Write("'" + Value + "'");
+            // The value is wrapped in single quotes, with backslashes and quotes inside the text
+            // escaped by a backslash.
+            w.Write("'" + Value?.Replace("\\", "\\\\").Replace("'", "\\'") + "'");
         }
         public static XElement XF(string value)
         {
