@@ -87,6 +87,7 @@ namespace dk.welvelio.Log
                 // format.
                 sb.Append(severity.ToString()).Append(",").Append(DateTime.Now).Append(",").Append(logMessage);
                 elog.WriteEntry(sb.ToString(), type);
+                elog.Dispose();
             }
         }
 

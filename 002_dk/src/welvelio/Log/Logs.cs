@@ -47,6 +47,7 @@ namespace dk.welvelio.Log
         /// of threads that traced.
         /// </summary>
         private static Dictionary<int, Queue<string>> threadTrace = new Dictionary<int, Queue<string>>();
+        private static FileLog defaultFileLog = new FileLog();
 
         public static void setLog(ILog log)
         {
@@ -114,7 +115,7 @@ namespace dk.welvelio.Log
 
         /// <summary>
         /// Lookup order: this thread's log for the name, then the shared log for the name, then the
-        /// default "" log, and finally a new FileLog with the default path.
+        /// default "" log, and finally one shared FileLog with the default path.
         /// </summary>
         public static ILog getLog(String name)
         {
@@ -134,7 +135,7 @@ namespace dk.welvelio.Log
             }
             if (log == null)
             {
-                return new FileLog();
+                return defaultFileLog;
             }
             return log;
         }
@@ -272,13 +273,12 @@ namespace dk.welvelio.Log
                         threadTrace.Add(windowsThreadId, new Queue<string>());
                     }
                     queue = threadTrace[windowsThreadId];
+                    // Trims before adding so the queue holds at most traceStates entries; the queue
+                    // is modified under the dictionary lock, which DumpTraces holds too.
+                    while (queue.Count >= traceStates)
+                        queue.Dequeue();
+                    queue.Enqueue(logMessage);
                 }
-                // Trims before adding so the queue holds at most traceStates entries; the queue is
-                // modified outside the dictionary lock, which is sound only because each thread
-                // touches its own queue.
-                while (queue.Count >= traceStates)
-                    queue.Dequeue();
-                queue.Enqueue(logMessage);
             }
         }
 

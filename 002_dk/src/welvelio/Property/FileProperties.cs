@@ -46,10 +46,12 @@ namespace dk.welvelio.Property
         }
 
         /// <summary>
-        /// These tables are static, so every instance shares them whatever file name it was given.
+        /// Kept per file name: every instance for the same file name shares these tables.
         /// </summary>
-        private static Hashtable readProp = new Hashtable();
-        private static Hashtable changeProp = new Hashtable();
+        private static Hashtable readProps = new Hashtable();
+        private static Hashtable changeProps = new Hashtable();
+        private Hashtable readProp { get { return (Hashtable)readProps[fileName]; } set { lock (readProps) readProps[fileName] = value; } }
+        private Hashtable changeProp { get { return (Hashtable)changeProps[fileName]; } }
 
         public FileProperties()
             : this(
@@ -85,6 +87,14 @@ namespace dk.welvelio.Property
        		this.fileName=fileName;
             _FlushEveryTime = flushEveryTime;
             _RefreshEveryTime = refreshEveryTime;
+            lock (readProps)
+            {
+                if (!changeProps.ContainsKey(fileName))
+                {
+                    readProps[fileName] = new Hashtable();
+                    changeProps[fileName] = new Hashtable();
+                }
+            }
             // The file is read before the crypto init below, and reading does not decrypt, so that
             // order is harmless.
             RefreshReadProperties();
@@ -246,21 +256,20 @@ namespace dk.welvelio.Property
                 this.RefreshReadProperties();
             }
 
-            // Pending values are returned as stored. Only values read from the file go through
-            // MagicDecrypt, so a pending encrypted value comes back still encrypted until it is
-            // flushed.
+            // A pending value comes before the one read from the file, and a pending removal hides
+            // it. Text values go through MagicDecrypt, pending or read.
             object returnValue = changeProp[key];
+            if (returnValue == null)
+            {
+                returnValue = readProp[key];
+            }
             if (returnValue != null && returnValue.Equals(removeElementDefinitionString))
             {
                 returnValue = null;
             }
-            if (returnValue == null)
+            if (returnValue is string)
             {
-                returnValue = readProp[key];
-                if (returnValue != null)
-                {
-                    returnValue = CryptUtils.MagicDecrypt(returnValue.ToString());
-                }
+                returnValue = CryptUtils.MagicDecrypt((string)returnValue);
             }
 
             return returnValue;
@@ -363,8 +372,13 @@ namespace dk.welvelio.Property
                 StreamReader sr = new StreamReader(fileStream);
                 XmlDocument doc = new XmlDocument();
 
-                // A missing Key or Value child gives a NullReferenceException. This ends the loop,
-                // so the entries read before it are kept and the rest are lost.
+                // An entry without a Key or Value child is skipped. Text that does not parse is
+                // thrown on, so the callers retry and a flush does not write over what it could not
+                // read; an empty file holds no entries.
+                if (fileStream.Length == 0)
+                {
+                    return newProp;
+                }
                 doc.LoadXml(sr.ReadToEnd());
 
                 foreach (XmlNode node in doc.DocumentElement.SelectNodes(this.elementName))
@@ -372,7 +386,10 @@ namespace dk.welvelio.Property
 
                     XmlNode keyNode = node.SelectSingleNode(this.keyName);
                     XmlNode valNode = node.SelectSingleNode(this.valueName);
-                    newProp[keyNode.InnerText] = valNode.InnerText;
+                    if (keyNode != null && valNode != null)
+                    {
+                        newProp[keyNode.InnerText] = valNode.InnerText;
+                    }
 
                 }
 
@@ -381,6 +398,7 @@ namespace dk.welvelio.Property
             {
 
                 Logs.doTryLog("FileProperties.GetDataFromFile.Exception-->" + ex.Message.ToString(), LogSeverity.Informational);
+                throw;
             }
             return newProp;
         }
@@ -543,7 +561,7 @@ namespace dk.welvelio.Property
                             {
                                 if (!changeProp[key].Equals(removeElementDefinitionString))
                                 {
-                                    this.BuildPropertyDefinitionNode(doc, key, (string)changeProp[key]);
+                                    this.BuildPropertyDefinitionNode(doc, key, changeProp[key].ToString());
                                 }
                             }
                             // Pending changes are cleared as soon as the XML has been built, so a

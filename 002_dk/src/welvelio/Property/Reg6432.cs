@@ -81,11 +81,11 @@ namespace dk.welvelio.Property
                 return null;
             }
 
-            // Writable opens request only the write mask, not read plus write.
+            // Writable opens request read plus write.
             int samDesired = (int)RegistryRights.ReadKey;
             if (writable)
             {
-                samDesired = (int)RegistryRights.WriteKey;
+                samDesired |= (int)RegistryRights.WriteKey;
             }
 
             int hkResult;

@@ -264,7 +264,11 @@ namespace dk.welvelio.Property
         {
             try
             {
-                // Clear deletes only the main key tree, not the WOW6432Node copy.
+                // Clear deletes the WOW6432Node copy too, so Get does not fall back to it.
+                if (wow6432registryKeyName != null)
+                {
+                    rootRegistryKey.DeleteSubKeyTree(wow6432registryKeyName, false);
+                }
                 rootRegistryKey.DeleteSubKeyTree(registryKeyName);
             }
             catch (Exception ex)
