@@ -64,7 +64,7 @@ namespace dk.dalvilix.Job
 			lock(pending)
 			{
 				ids = pending.Where(kv => Equals(kv.Value.Context, context)).Select(kv => kv.Key).ToList();
-				if(error == null) ids.ForEach(id => pending.Remove(id));
+				if(error == null) { ids.ForEach(id => pending.Remove(id)); return; }
 			}
 			foreach(string id in ids) Settle(id, null, error);
 		}
