@@ -86,18 +86,15 @@ namespace Sentinel.Tests
             run.Journal.indsaetDiagnose("", "E1", "12345", "AB", "0101014003", "T90", "Sukkersyge");
             run.Journal.indsaetYdelse("", "E2", "12345", "AB", "0101014003", "0101", "Konsultation");
             run.Admin("12345", "0101014003", "editering", "<tablename>Ydelse</tablename>");
-            Programs.Until(() =>
+            // Selects the sub-tab whose header is at x, its first row, and deletes it.
+            void DeleteFirstRow(int x, string table, string lokalId) => Programs.Until(() =>
             {
-                AdminFixture.Click("Find patient", 99, 86);
+                AdminFixture.Click("Find patient", x, 86);
                 AdminFixture.Click("Find patient", 60, 125);
                 AdminFixture.Click("&Slet");
-            }, () => run.Row("Diagnose", "LokalId=E1", "Slettet=1"));
-            Programs.Until(() =>
-            {
-                AdminFixture.Click("Find patient", 341, 86);
-                AdminFixture.Click("Find patient", 60, 125);
-                AdminFixture.Click("&Slet");
-            }, () => run.Row("Ydelse", "LokalId=E2", "Slettet=1"));
+            }, () => run.Row(table, "LokalId=" + lokalId, "Slettet=1"));
+            DeleteFirstRow(99, "Diagnose", "E1");
+            DeleteFirstRow(341, "Ydelse", "E2");
         }
 
         [Fact]
