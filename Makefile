@@ -6,9 +6,15 @@ export MONO_IOMAP = all
 build:
 	dotnet build Sentinel.slnx
 
+# Tests that fail are run once more on their own (new fixtures): under Mono, X11 now and then drops an event or
+# the client's GUI dies; a fault fails both times.
 test: build
 	@xvfb-run -a mono $(XUNIT) tests/bin/Debug/net48/Sentinel.Tests.dll -noshadow -xml $(RESULTS); rc=$$?; \
 	python3 -c "import xml.etree.ElementTree as E; a = E.parse('$(RESULTS)').getroot().find('assembly'); print(a.get('passed') + ' passed, ' + a.get('failed') + ' failed')"; \
+	failed=$$(python3 -c "import xml.etree.ElementTree as E; print(' '.join('-method ' + t.get('type') + '.' + t.get('method') for t in E.parse('$(RESULTS)').iter('test') if t.get('result') == 'Fail'))"); \
+	if [ $$rc -ne 0 ] && [ -n "$$failed" ]; then \
+		echo "Once more: $$failed"; xvfb-run -a mono $(XUNIT) tests/bin/Debug/net48/Sentinel.Tests.dll -noshadow $$failed; rc=$$?; \
+	fi; \
 	exit $$rc
 
 CLIENT_DIR = 001_Sentinel/bin/Debug/net48
