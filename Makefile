@@ -1,6 +1,7 @@
 # One command builds every program and runs all tests: make test
 XUNIT = $(HOME)/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe
 RESULTS = tests/bin/results.xml
+RUN_TESTS = xvfb-run -a mono $(XUNIT) tests/bin/Debug/net48/Sentinel.Tests.dll -noshadow
 export MONO_IOMAP = all
 
 build:
@@ -9,11 +10,11 @@ build:
 # Tests that fail are run once more on their own (new fixtures): under Mono, X11 now and then drops an event or
 # the client's GUI dies; a fault fails both times.
 test: build
-	@xvfb-run -a mono $(XUNIT) tests/bin/Debug/net48/Sentinel.Tests.dll -noshadow -xml $(RESULTS); rc=$$?; \
+	@$(RUN_TESTS) -xml $(RESULTS); rc=$$?; \
 	python3 -c "import xml.etree.ElementTree as E; a = E.parse('$(RESULTS)').getroot().find('assembly'); print(a.get('passed') + ' passed, ' + a.get('failed') + ' failed')"; \
 	failed=$$(python3 -c "import xml.etree.ElementTree as E; print(' '.join('-method ' + t.get('type') + '.' + t.get('method') for t in E.parse('$(RESULTS)').iter('test') if t.get('result') == 'Fail'))"); \
 	if [ $$rc -ne 0 ] && [ -n "$$failed" ]; then \
-		echo "Once more: $$failed"; xvfb-run -a mono $(XUNIT) tests/bin/Debug/net48/Sentinel.Tests.dll -noshadow $$failed; rc=$$?; \
+		echo "Once more: $$failed"; $(RUN_TESTS) $$failed; rc=$$?; \
 	fi; \
 	exit $$rc
 
