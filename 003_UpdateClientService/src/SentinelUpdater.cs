@@ -161,21 +161,21 @@ namespace UpdateClientService
 					deleteSignalFile(signalFile);
 				
 					// Find newly downloaded zipfile
-					string tempFilename1 = getNewlyDownloadedClientZip(dirTemp);
-					if (tempFilename1 == null)
+					string downloadedZip = getNewlyDownloadedClientZip(dirTemp);
+					if (downloadedZip == null)
 						return;	// status 21/22 is set
 				
 					// Calculate new zipfile destination (without "_tmp")
-					string tempFilename2 = Path.Combine(destRootDir, Path.GetFileName(tempFilename1));
+					string destZip = Path.Combine(destRootDir, Path.GetFileName(downloadedZip));
 					
 					// Copy the zipfile from downloaded position to destination
-					Logs.doTryLog("OnCreated: f1 = '" + tempFilename1 + "', f2 = '" + tempFilename2 + "'", LogSeverity.Info);
-					bool ok = moveZipFile(tempFilename1, tempFilename2);
+					Logs.doTryLog("OnCreated: f1 = '" + downloadedZip + "', f2 = '" + destZip + "'", LogSeverity.Info);
+					bool ok = moveZipFile(downloadedZip, destZip);
 				
 					// Unzip the newly downloaded zipfile (at the destination) into a sub-dir named after the zipfile
-					string f3 = Path.ChangeExtension(tempFilename2, null);		// Remove '.zip'
+					string unzipDir = Path.ChangeExtension(destZip, null);		// Remove '.zip'
 					if (ok)
-						ok = unzipFile(tempFilename2, f3);
+						ok = unzipFile(destZip, unzipDir);
 				
 					// Start 'Setup' in the newly extracted zip
 					if (ok)
@@ -184,7 +184,7 @@ namespace UpdateClientService
 						string dir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 					
 						// Start Setup.exe
-						string exeFile = Path.Combine(f3, "Setup.exe");
+						string exeFile = Path.Combine(unzipDir, "Setup.exe");
 						Logs.doTryLog("Starter " + exeFile, LogSeverity.Info);
 						System.Diagnostics.Process.Start(exeFile, "\"" + dir + "\"");
 					}
@@ -218,17 +218,17 @@ namespace UpdateClientService
 		/// <param name="signalFile">Signal file</param>
 		private static void deleteSignalFile(string signalFile)
 		{
-			int neededRepetations = 0;
+			int neededRepetitions = 0;
 			for (int repetitions = 0; repetitions < 5; repetitions++)
 			{
-				neededRepetations++;
+				neededRepetitions++;
 				try
 				{
 					File.Delete(signalFile);
 				}
 				catch (IOException ex)
 				{
-					if (neededRepetations < 5)
+					if (neededRepetitions < 5)
 					{
 						Logs.doTryLog("deleteSignalFile exception, type = " + ex.GetType()?.ToString() + ", " + ex.GetType().Name, LogSeverity.Info);
 						Thread.Sleep(500);
@@ -254,11 +254,11 @@ namespace UpdateClientService
 			try
 			{
 				// Find all zipfiles in tempdir
-				string [] list1 = Directory.GetFiles(downloadDir, "Client_*.zip");
+				string [] zipFiles = Directory.GetFiles(downloadDir, "Client_*.zip");
 			
 				// Find those with proper name (as a precaution)
 				int n = 0;	// number found
-				foreach (string fileit in list1)
+				foreach (string fileit in zipFiles)
 				{
 					if (Regex.Match(fileit, @"client_(\d+\.\d+(\.\d+)?)\.zip$", RegexOptions.IgnoreCase).Success)
 					{
@@ -287,12 +287,12 @@ namespace UpdateClientService
 		/// <summary>
 		/// Opret target dir, hvis det ikke eksisterer, og flyt filen 
 		/// </summary>
-		private static bool moveZipFile(string tempFilename1, string tempFilename2)
+		private static bool moveZipFile(string sourceZip, string destZip)
 		{
 			bool ok = true;
 			
-			Logs.doTryLog("moveZipFile: '" + tempFilename1 + "' --> " + tempFilename2, LogSeverity.Info);
-			string destDir = Path.GetDirectoryName(tempFilename2);
+			Logs.doTryLog("moveZipFile: '" + sourceZip + "' --> " + destZip, LogSeverity.Info);
+			string destDir = Path.GetDirectoryName(destZip);
 			try
 			{
 				// Opret dir hvis ikke eksisterer
@@ -305,47 +305,47 @@ namespace UpdateClientService
 					catch (Exception ex)
 					{
 						Logs.doTryLog("moveZipFile: " + ex.Message, LogSeverity.Error);
-						setStatus(23, (tempFilename1 != null ? tempFilename1 : "null") + ": " + ex.ToString());
+						setStatus(23, (sourceZip != null ? sourceZip : "null") + ": " + ex.ToString());
 						return false;
 					}
 				}
 
 				// Hvis zipfil allerede findes (f.eks. et genstart), slet
-				if (File.Exists(tempFilename2))
+				if (File.Exists(destZip))
 				{
 					try
 					{
-						File.Delete(tempFilename2);
+						File.Delete(destZip);
 					}
 					catch (Exception ex)
 					{
 						Logs.doTryLog("moveZipFile: " + ex.Message, LogSeverity.Warning);
-						setStatus(24, (tempFilename2 != null ? tempFilename2 : "null") + ": " + ex.ToString());
+						setStatus(24, (destZip != null ? destZip : "null") + ": " + ex.ToString());
 						return false;
 					}
 				}
 
 				// Flyt zipfil (giver problemer hvis target eksisterer)
-				if (!File.Exists(tempFilename2))
-					File.Copy(tempFilename1, tempFilename2);
+				if (!File.Exists(destZip))
+					File.Copy(sourceZip, destZip);
 				
 				// Slet zipfile i _tmp - den tomme source dir slettes *aldrig* fordi iagttageren (callbacken) på source dir
 				// håndterer zipfilen - og nu er vi jo i gang med det..
 				try
 				{
-					File.Delete(tempFilename1);
+					File.Delete(sourceZip);
 				}
 				catch (Exception ex)
 				{
 					Logs.doTryLog("moveZipFile: " + ex.Message, LogSeverity.Warning);
-					setStatus(25, (tempFilename1 != null ? tempFilename1 : "null") + ": " + ex.ToString());
+					setStatus(25, (sourceZip != null ? sourceZip : "null") + ": " + ex.ToString());
 				}
 			}
 			catch (Exception ex)
 			{
 				ok = false;
 				Logs.doTryLog("moveZipFile: " + ex, LogSeverity.Error);
-				setStatus(26, (tempFilename1 != null ? tempFilename1 : "null") + ": " + ex.ToString());
+				setStatus(26, (sourceZip != null ? sourceZip : "null") + ": " + ex.ToString());
 			}
 			
 			return ok;
