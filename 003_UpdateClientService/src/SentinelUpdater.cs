@@ -62,7 +62,6 @@ namespace UpdateClientService
 			{
 				// Bestem sti til .props og .log filen
 				string dirAsem = Path.GetDirectoryName(asem.Location);
-				string filenameAsem = Path.GetFileNameWithoutExtension(asem.Location);
 				p = new FileProperties(dirAsem + @"\Client.properties");
 			}
 			Props.SetProps(p);	
@@ -230,7 +229,7 @@ namespace UpdateClientService
 				{
 					if (neededRepetitions < 5)
 					{
-						Logs.doTryLog("deleteSignalFile exception, type = " + ex.GetType()?.ToString() + ", " + ex.GetType().Name, LogSeverity.Info);
+						Logs.doTryLog("deleteSignalFile exception, type = " + ex.GetType().ToString() + ", " + ex.GetType().Name, LogSeverity.Info);
 						Thread.Sleep(500);
 					}
 					else
