@@ -14,7 +14,7 @@ using Sentinel;
 namespace UpdateClientService
 {
 	/// <summary>
-	/// Server, der k¿rer UpdateClient logikken 
+	/// Server, der kører UpdateClient logikken 
 	/// Implementeret som singleton
 	/// </summary>
 	class SentinelUpdater
