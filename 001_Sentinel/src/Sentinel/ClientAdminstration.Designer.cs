@@ -33,7 +33,7 @@ namespace Sentinel
 			this.cbVisLukkede_U = new CheckBox();
 			this.panel5 = new Panel();
 			this.LukBtn = new Button();
-			this.button4 = new Button();
+			this.UdfyldButton = new Button();
 			this.sidstOpdateringLabel = new Label();
 			this.SidsteOpdateringLabel = new Label();
 			this.VenteProjekterListView = new ListView();
@@ -90,9 +90,9 @@ namespace Sentinel
 			this.ProjektRegelListView = new ListView();
 			this.PraksisSamtykkeTabPage = new XTabPage();
 			this.label36 = new Label();
-			this.linkLabel3 = new LinkLabel();
+			this.DatabehandleraftaleLinkLabel = new LinkLabel();
 			this.SamtykkeAgreedCheckBox = new CheckBox();
-			this.label37 = new Label();
+			this.SamtykkeGaelderLabel = new Label();
 			this.HarUnderskrevetDBAPanel = new Panel();
 			this.pictureBox1 = new PictureBox();
 			this.label50 = new Label();
@@ -120,7 +120,7 @@ namespace Sentinel
 			this.GemSysOplButton = new Button();
 			this.StartSynkButton = new Button();
 			this.SetupTabPage = new XTabPage();
-			this.label33 = new Label();
+			this.PraksisOpsaetningHeadLabel = new Label();
 			this.HjaelpPraksisOpsaetning = new PictureBox();
 			this.ClinicSetupIsAdministrator = new CheckBox();
 			this.ReduceSentinelOptionsGroupbox = new GroupBox();
@@ -140,7 +140,7 @@ namespace Sentinel
 			this.EnableSentinelButton = new Button();
 			this.DisableSentinelButton = new Button();
 			this.RegelTilmeldingTabPage = new XTabPage();
-			this.label32 = new Label();
+			this.RegelTilmeldingInfoLabel = new Label();
 			this.RegelDescriptionTextBox = new TextBox();
 			this.panel22 = new Panel();
 			this.TilmeldReglerButton = new Button();
@@ -248,7 +248,7 @@ namespace Sentinel
 			this.cbVisLukkede_U.Text = "Vis lukkede projekter";
 			this.cbVisLukkede_U.CheckedChanged += new EventHandler(this.cbVisLukkede_U_CheckedChanged);
 
-			this.panel5.Controls.AddRange(new Control[] { this.SidsteOpdateringLabel, this.sidstOpdateringLabel, this.button4, this.LukBtn });
+			this.panel5.Controls.AddRange(new Control[] { this.SidsteOpdateringLabel, this.sidstOpdateringLabel, this.UdfyldButton, this.LukBtn });
 			this.panel5.Dock = DockStyle.Bottom;
 			this.panel5.Height = 30;
 
@@ -256,9 +256,9 @@ namespace Sentinel
 			this.LukBtn.Text = "&Luk";
 			this.LukBtn.Click += new EventHandler(this.LukBtn_Click);
 
-			this.button4.Dock = DockStyle.Left;
-			this.button4.Text = "&Udfyld";
-			this.button4.Click += new EventHandler(this.button4_Click);
+			this.UdfyldButton.Dock = DockStyle.Left;
+			this.UdfyldButton.Text = "&Udfyld";
+			this.UdfyldButton.Click += new EventHandler(this.UdfyldButton_Click);
 
 			this.sidstOpdateringLabel.AutoSize = true;
 			this.sidstOpdateringLabel.Dock = DockStyle.Left;
@@ -472,27 +472,27 @@ namespace Sentinel
 			this.ProjektRegelListView.SelectedIndexChanged += new EventHandler(this.ProjektRegelListView_SelectedIndexChanged);
 			this.ProjektRegelListView.ItemChecked += new ItemCheckedEventHandler(this.ProjektRegelListView_ItemChecked);
 
-			this.PraksisSamtykkeTabPage.Controls.AddRange(new Control[] { this.SamtykkeLukBtn, this.SamtykkeGemBtn, this.HarUnderskrevetDBAPanel, this.label37, this.SamtykkeAgreedCheckBox, this.linkLabel3, this.label36 });
+			this.PraksisSamtykkeTabPage.Controls.AddRange(new Control[] { this.SamtykkeLukBtn, this.SamtykkeGemBtn, this.HarUnderskrevetDBAPanel, this.SamtykkeGaelderLabel, this.SamtykkeAgreedCheckBox, this.DatabehandleraftaleLinkLabel, this.label36 });
 			this.PraksisSamtykkeTabPage.Text = "Praksissamtykke";
 
 			this.label36.Location = new Point(8, 8);
 			this.label36.Size = new Size(720, 32);
 			this.label36.Text = "Før Sentinel kan benyttes, skal den dataansvarlige læge for ydernummeret give samtykke og underskrive databehandleraftalen. Aftalen findes her:";
 
-			this.linkLabel3.AutoSize = true;
-			this.linkLabel3.Location = new Point(8, 44);
-			this.linkLabel3.Text = "https://portal.example/nemid_login/";
-			this.linkLabel3.LinkClicked += new LinkLabelLinkClickedEventHandler(this.linkLabel3_LinkClicked);
+			this.DatabehandleraftaleLinkLabel.AutoSize = true;
+			this.DatabehandleraftaleLinkLabel.Location = new Point(8, 44);
+			this.DatabehandleraftaleLinkLabel.Text = "https://portal.example/nemid_login/";
+			this.DatabehandleraftaleLinkLabel.LinkClicked += new LinkLabelLinkClickedEventHandler(this.DatabehandleraftaleLinkLabel_LinkClicked);
 
 			this.SamtykkeAgreedCheckBox.AutoSize = true;
 			this.SamtykkeAgreedCheckBox.Location = new Point(8, 72);
 			this.SamtykkeAgreedCheckBox.Text = "Jeg er dataansvarlig læge og giver samtykke til, at praksis benytter Sentinel";
 			this.SamtykkeAgreedCheckBox.CheckedChanged += new EventHandler(this.SamtykkeAgreedCheckBox_CheckedChanged);
 
-			this.label37.AutoSize = true;
-			this.label37.Location = new Point(8, 98);
-			this.label37.Text = "Samtykket gælder for hele ydernummeret.";
-			this.label37.Click += new EventHandler(this.label37_Click);
+			this.SamtykkeGaelderLabel.AutoSize = true;
+			this.SamtykkeGaelderLabel.Location = new Point(8, 98);
+			this.SamtykkeGaelderLabel.Text = "Samtykket gælder for hele ydernummeret.";
+			this.SamtykkeGaelderLabel.Click += new EventHandler(this.SamtykkeGaelderLabel_Click);
 
 			this.HarUnderskrevetDBAPanel.Controls.AddRange(new Control[] { this.label50, this.pictureBox1 });
 			this.HarUnderskrevetDBAPanel.Location = new Point(8, 120);
@@ -584,13 +584,13 @@ namespace Sentinel
 			this.StartSynkButton.Text = "Start synkronisering";
 			this.StartSynkButton.Click += new EventHandler(this.StartSynkButton_Click);
 
-			this.SetupTabPage.Controls.AddRange(new Control[] { this.DisableSentinelButton, this.EnableSentinelButton, this.ReduceSentinelOptionsFinished, this.ReduceSentinelOptionsGroupbox, this.ClinicSetupIsAdministrator, this.HjaelpPraksisOpsaetning, this.label33 });
+			this.SetupTabPage.Controls.AddRange(new Control[] { this.DisableSentinelButton, this.EnableSentinelButton, this.ReduceSentinelOptionsFinished, this.ReduceSentinelOptionsGroupbox, this.ClinicSetupIsAdministrator, this.HjaelpPraksisOpsaetning, this.PraksisOpsaetningHeadLabel });
 			this.SetupTabPage.Text = "Praksisopsætning";
 
-			this.label33.AutoSize = true;
-			this.label33.Location = new Point(8, 12);
-			this.label33.Text = "Opsætning af Sentinel for ydernummeret";
-			this.label33.Click += new EventHandler(this.label33_Click);
+			this.PraksisOpsaetningHeadLabel.AutoSize = true;
+			this.PraksisOpsaetningHeadLabel.Location = new Point(8, 12);
+			this.PraksisOpsaetningHeadLabel.Text = "Opsætning af Sentinel for ydernummeret";
+			this.PraksisOpsaetningHeadLabel.Click += new EventHandler(this.PraksisOpsaetningHeadLabel_Click);
 
 			this.HjaelpPraksisOpsaetning.Cursor = Cursors.Hand;
 			this.HjaelpPraksisOpsaetning.Image = global::Client.Properties.Resources.help;
@@ -674,12 +674,12 @@ namespace Sentinel
 			this.DisableSentinelButton.MouseEnter += new EventHandler(this.DisableSentinelButton_MouseEnter);
 			this.DisableSentinelButton.MouseLeave += new EventHandler(this.DisableSentinelButton_MouseLeave);
 
-			this.RegelTilmeldingTabPage.Controls.AddRange(new Control[] { this.TilmeldteReglerPanel, this.MuligeReglerPanel, this.panel22, this.RegelDescriptionTextBox, this.label32 });
+			this.RegelTilmeldingTabPage.Controls.AddRange(new Control[] { this.TilmeldteReglerPanel, this.MuligeReglerPanel, this.panel22, this.RegelDescriptionTextBox, this.RegelTilmeldingInfoLabel });
 			this.RegelTilmeldingTabPage.Text = "Regel tilmelding";
 
-			this.label32.Dock = DockStyle.Top;
-			this.label32.Text = "Sentinel udveksler kun data efter de regler praksis aktivt har tilmeldt.";
-			this.label32.Click += new EventHandler(this.label32_Click);
+			this.RegelTilmeldingInfoLabel.Dock = DockStyle.Top;
+			this.RegelTilmeldingInfoLabel.Text = "Sentinel udveksler kun data efter de regler praksis aktivt har tilmeldt.";
+			this.RegelTilmeldingInfoLabel.Click += new EventHandler(this.RegelTilmeldingInfoLabel_Click);
 
 			this.RegelDescriptionTextBox.Dock = DockStyle.Bottom;
 			this.RegelDescriptionTextBox.Multiline = true;

@@ -114,7 +114,7 @@ namespace Sentinel {
             }
         }
 
-        private void button4_Click(object sender, EventArgs e) {
+        private void UdfyldButton_Click(object sender, EventArgs e) {
             udfyldSelectedVenteProjektFraServer();
         }
 
@@ -749,7 +749,7 @@ Hvis sentinel slås til, udveksles der kun data for aktivt tilmeldte regler
 (Se hvilke på fanebladet [Regel tilmelding], når sentinel er slået til).", EnableSentinelButton);
         }
 
-        private void label32_Click(object sender, EventArgs e) {
+        private void RegelTilmeldingInfoLabel_Click(object sender, EventArgs e) {
 
         }
 

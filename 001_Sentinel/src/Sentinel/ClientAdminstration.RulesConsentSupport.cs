@@ -261,7 +261,7 @@ namespace Sentinel
       UpdateMuligeReglerDescription();
     }
 
-    private void label33_Click(object sender, EventArgs e)
+    private void PraksisOpsaetningHeadLabel_Click(object sender, EventArgs e)
     {
 
     }
@@ -326,7 +326,7 @@ namespace Sentinel
       }
     }
 
-    private void label37_Click(object sender, EventArgs e)
+    private void SamtykkeGaelderLabel_Click(object sender, EventArgs e)
     {
 
     }
@@ -667,9 +667,9 @@ namespace Sentinel
     }
     #endregion Projekter på ClientAdministrationSiden
 
-    private void linkLabel3_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+    private void DatabehandleraftaleLinkLabel_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
     {
-      Process.Start(linkLabel3.Text);
+      Process.Start(DatabehandleraftaleLinkLabel.Text);
     }
 
     private void SupportHentSynkBTN_Click(object sender, EventArgs e)

@@ -34,7 +34,7 @@ namespace Sentinel
         private GroupBox groupBox2;
         private Label label10;
         private Label label11;
-        private Button button4;
+        private Button UdfyldButton;
         private Button LukBtn;
         private System.ComponentModel.Container components;
         private Label label15;
@@ -181,7 +181,7 @@ namespace Sentinel
         private ListView MuligeReglerListView;
         private Label label30;
         private Panel panel23;
-        private Label label32;
+        private Label RegelTilmeldingInfoLabel;
         private Label label29;
         private Panel panel18;
         private TextBox RegelDescriptionTextBox;
@@ -193,7 +193,7 @@ namespace Sentinel
         private string ydernr;
 
         private XTabPage SetupTabPage;
-        private Label label33;
+        private Label PraksisOpsaetningHeadLabel;
         private CheckBox ClinicSetupIsAdministrator;
         private Label ReducedInfoNotActiveLabel;
         private Button ReducedInfoButton;
@@ -224,8 +224,8 @@ namespace Sentinel
         private XTabPage PraksisSamtykkeTabPage;
         private Button SamtykkeGemBtn;
         private Button SamtykkeLukBtn;
-        private LinkLabel linkLabel3;
-        private Label label37;
+        private LinkLabel DatabehandleraftaleLinkLabel;
+        private Label SamtykkeGaelderLabel;
         private CheckBox SamtykkeAgreedCheckBox;
         private Label label38;
         private Label label36;
