@@ -135,7 +135,7 @@ namespace Sentinel
 			this.DeleteLocalDatabaseButton = new Button();
 			this.DeleteLocalDatabaseLabel = new Label();
 			this.DeleteLocalDatabaseActivatedLabel = new Label();
-			this.DeleteLocalDatabaseLastActiatedLabel = new Label();
+			this.DeleteLocalDatabaseLastActivatedLabel = new Label();
 			this.ReduceSentinelOptionsFinished = new Button();
 			this.EnableSentinelButton = new Button();
 			this.DisableSentinelButton = new Button();
@@ -166,7 +166,7 @@ namespace Sentinel
 			this.TilmeldteProjekterPanel = new Panel();
 			this.TilmeldteProjecterListView = new ListView();
 			this.SupportTabPage = new XTabPage();
-			this.LukSupportButtom = new Button();
+			this.LukSupportButton = new Button();
 			this.SupportTabControl = new XTabControl();
 			this.tabPage1 = new XTabPage();
 			this.SupportControlPanel = new Panel();
@@ -211,7 +211,7 @@ namespace Sentinel
 
 			this.InfoVentendeRegistreringerSliderButton.Dock = DockStyle.Top;
 			this.InfoVentendeRegistreringerSliderButton.Height = 24;
-			this.InfoVentendeRegistreringerSliderButton.Click += new EventHandler(this.InfoVentendeRegistreeingerSliderButton_Click);
+			this.InfoVentendeRegistreringerSliderButton.Click += new EventHandler(this.InfoVentendeRegistreringerSliderButton_Click);
 
 			this.InfoVentendeRegistreringerSliderPanel.Controls.AddRange(new Control[] { this.InfoVentendeRegistreringerSliderLabel });
 			this.InfoVentendeRegistreringerSliderPanel.Dock = DockStyle.Top;
@@ -605,7 +605,7 @@ namespace Sentinel
 			this.ClinicSetupIsAdministrator.Text = "Jeg er dataansvarlig læge for ydernummeret";
 			this.ClinicSetupIsAdministrator.CheckedChanged += new EventHandler(this.ClinicSetupIsAdministrator_CheckedChanged);
 
-			this.ReduceSentinelOptionsGroupbox.Controls.AddRange(new Control[] { this.DeleteLocalDatabaseLastActiatedLabel, this.DeleteLocalDatabaseActivatedLabel, this.DeleteLocalDatabaseLabel, this.DeleteLocalDatabaseButton, this.FullInfoLastActivatedLabel, this.FullInfoActivatedLabel, this.FullInfoLabel, this.FullInfoButton, this.ReducedInfoLastActivatedLabel, this.ReducedInfoActivatedLabel, this.ReducedInfoNotActiveLabel, this.ReducedInfoButton });
+			this.ReduceSentinelOptionsGroupbox.Controls.AddRange(new Control[] { this.DeleteLocalDatabaseLastActivatedLabel, this.DeleteLocalDatabaseActivatedLabel, this.DeleteLocalDatabaseLabel, this.DeleteLocalDatabaseButton, this.FullInfoLastActivatedLabel, this.FullInfoActivatedLabel, this.FullInfoLabel, this.FullInfoButton, this.ReducedInfoLastActivatedLabel, this.ReducedInfoActivatedLabel, this.ReducedInfoNotActiveLabel, this.ReducedInfoButton });
 			this.ReduceSentinelOptionsGroupbox.Location = new Point(8, 68);
 			this.ReduceSentinelOptionsGroupbox.Size = new Size(720, 116);
 			this.ReduceSentinelOptionsGroupbox.Text = "Data i den lokale database";
@@ -652,8 +652,8 @@ namespace Sentinel
 			this.DeleteLocalDatabaseActivatedLabel.Location = new Point(420, 85);
 			this.DeleteLocalDatabaseActivatedLabel.Text = "Sidst slettet:";
 
-			this.DeleteLocalDatabaseLastActiatedLabel.AutoSize = true;
-			this.DeleteLocalDatabaseLastActiatedLabel.Location = new Point(500, 85);
+			this.DeleteLocalDatabaseLastActivatedLabel.AutoSize = true;
+			this.DeleteLocalDatabaseLastActivatedLabel.Location = new Point(500, 85);
 
 			this.ReduceSentinelOptionsFinished.Location = new Point(8, 194);
 			this.ReduceSentinelOptionsFinished.Width = 150;
@@ -784,12 +784,12 @@ namespace Sentinel
 			this.TilmeldteProjecterListView.SelectedIndexChanged += new EventHandler(this.ProjecterListView_SelectedIndexChanged);
 			this.TilmeldteProjecterListView.ColumnClick += new ColumnClickEventHandler(this.ListView_ColumnClick);
 
-			this.SupportTabPage.Controls.AddRange(new Control[] { this.SupportTabControl, this.LukSupportButtom });
+			this.SupportTabPage.Controls.AddRange(new Control[] { this.SupportTabControl, this.LukSupportButton });
 			this.SupportTabPage.Text = "Support";
 
-			this.LukSupportButtom.Dock = DockStyle.Bottom;
-			this.LukSupportButtom.Text = "&Luk support";
-			this.LukSupportButtom.Click += new EventHandler(this.LukSupportButtom_Click);
+			this.LukSupportButton.Dock = DockStyle.Bottom;
+			this.LukSupportButton.Text = "&Luk support";
+			this.LukSupportButton.Click += new EventHandler(this.LukSupportButton_Click);
 
 			this.SupportTabControl.Controls.AddRange(new Control[] { this.tabPage1, this.SupportEgenskaberTabPage });
 			this.SupportTabControl.Dock = DockStyle.Fill;

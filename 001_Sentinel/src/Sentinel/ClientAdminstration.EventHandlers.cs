@@ -557,7 +557,7 @@ namespace Sentinel {
 
                 // The dummy callbacks let the popup render read-only. Its answers are never sent
                 // anywhere and its closing does nothing.
-                control.GeneratePopup(project, dummypupupsendanswer, dummypupupclosing, true, true);
+                control.GeneratePopup(project, dummypopupsendanswer, dummypopupclosing, true, true);
                 previews.Add(control);
                 // Replies come back one per record. The debounce builds the window once, after
                 // they stop arriving, and not once per reply.
@@ -598,11 +598,11 @@ namespace Sentinel {
         /// The preview popups must not submit anything. The answer is an already completed result
         /// of 0.
         /// </summary>
-        public static IAsyncRes<int> dummypupupsendanswer(dk.dalvilix.Popup.PopupControl control, string command) {
+        public static IAsyncRes<int> dummypopupsendanswer(dk.dalvilix.Popup.PopupControl control, string command) {
             return new ConstantAsyncRes<int>(0);
         }
 
-        public static void dummypupupclosing(dk.dalvilix.Popup.PopupControl control) {
+        public static void dummypopupclosing(dk.dalvilix.Popup.PopupControl control) {
         }
 
         private void ClientAdministrationTabControl_SelectedIndexChanged(object sender, EventArgs e) {

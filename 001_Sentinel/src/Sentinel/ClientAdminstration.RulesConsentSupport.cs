@@ -36,7 +36,7 @@ namespace Sentinel
     private static object synchRoot = new object();
     private static bool showSliderInfoPanels = true;
 
-		private string pressetWord { get; set; }
+		private string pressedWord { get; set; }
 
     /// <summary>
     /// Loads not-enrolled rules first and enrolled rules only in its success callback, so
@@ -487,7 +487,7 @@ namespace Sentinel
       SwitchInfoSliderPanels();
     }
 
-    private void InfoVentendeRegistreeingerSliderButton_Click(object sender, EventArgs e)
+    private void InfoVentendeRegistreringerSliderButton_Click(object sender, EventArgs e)
     {
       SwitchInfoSliderPanels();
     }
@@ -519,25 +519,25 @@ namespace Sentinel
       Char c = (char)e.KeyCode;
       if( !Char.IsLetterOrDigit(c))
       {
-        pressetWord = "";
+        pressedWord = "";
       }
       else
       {
-        pressetWord += c;
-        if( pressetWord.Length == "supportcode1".Length)
+        pressedWord += c;
+        if( pressedWord.Length == "supportcode1".Length)
         {
-          if( pressetWord.ToLower() == "supportcode1")
+          if( pressedWord.ToLower() == "supportcode1")
           {
             // The support tab is added through the static singleton, not this instance, so it
             // shows only on the form instance held in singleton.
             singleton.ClientAdministrationTabControl.Controls.Add(singleton.SupportTabPage);
           }
-          pressetWord = "";
+          pressedWord = "";
         }
       }
     }
 
-    private void LukSupportButtom_Click(object sender, EventArgs e)
+    private void LukSupportButton_Click(object sender, EventArgs e)
     {
       singleton.ClientAdministrationTabControl.Controls.Remove(singleton.SupportTabPage);
     }

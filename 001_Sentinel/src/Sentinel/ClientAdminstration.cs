@@ -219,7 +219,7 @@ namespace Sentinel
         private Label FullInfoActivatedLabel;
         private Label ReducedInfoLastActivatedLabel;
         private Label ReducedInfoActivatedLabel;
-        private Label DeleteLocalDatabaseLastActiatedLabel;
+        private Label DeleteLocalDatabaseLastActivatedLabel;
         private Label DeleteLocalDatabaseActivatedLabel;
         private XTabPage PraksisSamtykkeTabPage;
         private Button SamtykkeGemBtn;
@@ -254,7 +254,7 @@ namespace Sentinel
         private Button InfoVisningOgAendringsSliderButton;
         private Button StartSynkButton;
         private XTabPage SupportTabPage;
-        private Button LukSupportButtom;
+        private Button LukSupportButton;
         private GroupBox groupBox9;
         private Label label46;
         private ColumnHeader columnHeaderStartDate;
@@ -480,7 +480,7 @@ namespace Sentinel
             // The caption is shown whenever a timestamp exists, even when the status text ends up
             // as "???".
             DeleteLocalDatabaseActivatedLabel.Visible = LokalDatabaseSidstSlettet != null;
-            DeleteLocalDatabaseLastActiatedLabel.Text =
+            DeleteLocalDatabaseLastActivatedLabel.Text =
                 LokalDatabaseSidstSlettet == null ? "" :
                 (LokalDatabaseSidstSlettetIgang ?? false) ? "Igang " + ((int)(100d * (LokalDatabaseSidstSlettetProgress ?? 0))) + "%" :
                 (LokalDatabaseSidstSlettetFejl ?? false) ? "Fejl" :
