@@ -17,7 +17,7 @@ namespace Sentinel
 		private string initialer;
 		private System.Windows.Forms.Panel panel1;
 		private System.Windows.Forms.TextBox textBox1;
-		private System.Windows.Forms.Button WriteMailButtom;
+		private System.Windows.Forms.Button WriteMailButton;
 		private System.Windows.Forms.Button Cancelbutton;
 		private System.Windows.Forms.TextBox textBox2;
 		private System.Windows.Forms.TextBox textBox3;
@@ -103,7 +103,7 @@ namespace Sentinel
 			this.textBox3 = new System.Windows.Forms.TextBox();
 			this.textBox2 = new System.Windows.Forms.TextBox();
 			this.Cancelbutton = new System.Windows.Forms.Button();
-			this.WriteMailButtom = new System.Windows.Forms.Button();
+			this.WriteMailButton = new System.Windows.Forms.Button();
 			this.textBox1 = new System.Windows.Forms.TextBox();
 			this.textBox4 = new System.Windows.Forms.TextBox();
 			this.panel1.SuspendLayout();
@@ -115,7 +115,7 @@ namespace Sentinel
 			this.panel1.Controls.Add(this.textBox3);
 			this.panel1.Controls.Add(this.textBox2);
 			this.panel1.Controls.Add(this.Cancelbutton);
-			this.panel1.Controls.Add(this.WriteMailButtom);
+			this.panel1.Controls.Add(this.WriteMailButton);
 			this.panel1.Controls.Add(this.textBox1);
 			this.panel1.Location = new System.Drawing.Point(0, 0);
 			this.panel1.Name = "panel1";
@@ -162,13 +162,13 @@ namespace Sentinel
 			this.Cancelbutton.Text = "Cancel";
 			this.Cancelbutton.Click += new System.EventHandler(this.Cancelbutton_Click);
 			// 
-			// WriteMailButtom
+			// WriteMailButton
 			// 
-			this.WriteMailButtom.Location = new System.Drawing.Point(80, 328);
-			this.WriteMailButtom.Name = "WriteMailButtom";
-			this.WriteMailButtom.TabIndex = 1;
-			this.WriteMailButtom.Text = "Skriv e-mail";
-			this.WriteMailButtom.Click += new System.EventHandler(this.WriteMailButtom_Click);
+			this.WriteMailButton.Location = new System.Drawing.Point(80, 328);
+			this.WriteMailButton.Name = "WriteMailButton";
+			this.WriteMailButton.TabIndex = 1;
+			this.WriteMailButton.Text = "Skriv e-mail";
+			this.WriteMailButton.Click += new System.EventHandler(this.WriteMailButton_Click);
 			// 
 			// textBox1
 			// 
@@ -196,7 +196,7 @@ namespace Sentinel
 			// 
 			// PopupKodningsfejl
 			// 
-			this.AcceptButton = this.WriteMailButtom;
+			this.AcceptButton = this.WriteMailButton;
 			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
 			this.CancelButton = this.Cancelbutton;
             this.ClientSize = new System.Drawing.Size(448, 366);
@@ -220,7 +220,7 @@ namespace Sentinel
 			PopupKodningsfejl.cancelPopupKodningsfejl();		
 				}
 
-		private void WriteMailButtom_Click(object sender, System.EventArgs e)
+		private void WriteMailButton_Click(object sender, System.EventArgs e)
 		{
 			string mailadresse = "mailto:support@helpdesk.example?subject=Vedr.Popup Kodningsfejl fra {0} med ydernr{1}";
 			// Escaping stops spaces or '&' in the values from breaking the mailto query, and a
