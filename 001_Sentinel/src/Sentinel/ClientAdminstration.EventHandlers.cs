@@ -228,21 +228,21 @@ namespace Sentinel {
             // An empty CPR box sends null, which means no CPR filter.
             if(textBoxCprNr_R.TextLength > 0) pCprNr = Cpr.normalizeCPR(textBoxCprNr_R.Text.Trim());
 
-            string visKunEgne_U = null;
+            string pPraksisIni = null;
             // Initials are passed only when the user asks to see their own records. null means all
             // of the practice's records.
-            if (cbVisKunEgne_R.Checked) visKunEgne_U = Initialer;
+            if (cbVisKunEgne_R.Checked) pPraksisIni = Initialer;
 
 
             // Deleted projects and active projects are fetched by separate calls, depending on the
             // checkbox.
             if (cbSlettet_R.Checked)
             {
-                client.GetProjectsDisabled(Ydernr, visKunEgne_U, pCprNr);
+                client.GetProjectsDisabled(Ydernr, pPraksisIni, pCprNr);
             }
             else
             {
-                client.GetProjectsForUpdate(Ydernr, visKunEgne_U, pCprNr);
+                client.GetProjectsForUpdate(Ydernr, pPraksisIni, pCprNr);
             }
 
          

@@ -359,7 +359,7 @@ namespace Sentinel
 						projectanswer.Value(
 							"Stamdata/DataRecords/DataRecord/DataElements/DataElement/StringValue[../FieldName='Efternavn']",
 							"");
-					string intialer =
+					string initialer =
 						projectanswer.Value(
 							"ProjectAnswer/DataRecords/DataRecord/DataElements/DataElement/StringValue[../FieldName='Initialer']",
 							"");
@@ -370,7 +370,7 @@ namespace Sentinel
 					row.SubItems.Add(cpr);
 					row.SubItems.Add(fornavn);
 					row.SubItems.Add(efternavn);
-					row.SubItems.Add(intialer);
+					row.SubItems.Add(initialer);
 					list.Items.Add(row);
 				}
 			}
@@ -723,8 +723,8 @@ namespace Sentinel
                         row.SubItems.Add(record.getData("Icd10KodeBetydning").getasstring());
                         row.SubItems.Add(record.getData("Cpr").getasstring());
                         row.SubItems.Add(record.getData("Initialer").getasstring());
-                        string anyel = record.getData("Slettet").asbool ? "Ja" : "Nej";
-                        row.SubItems.Add(anyel);
+                        string slettet = record.getData("Slettet").asbool ? "Ja" : "Nej";
+                        row.SubItems.Add(slettet);
                         row.SubItems.Add(record.getData("SynkGodkendtTidspunkt").getasstring("yyyy-MM-dd HH':'mm':'ss"));
                         row.SubItems.Add(record.getData("SynkGodkendtRegel").getasstring());
                         list.Items.Add(row);

@@ -52,11 +52,11 @@ namespace Sentinel
       {
         client.QueryRegler(Ydernr, false, // Ikke tilmeldte
         this)
-        .OnSuccess((om, m) => {
+        .OnSuccess((om, mulige) => {
           client.QueryRegler(Ydernr, true, // Tilmedelte
           this)
-          .OnSuccess((ot, t) => {
-            SetSupportRegler(m, t);
+          .OnSuccess((ot, tilmeldte) => {
+            SetSupportRegler(mulige, tilmeldte);
           }
           )
           .OnError((o, e) => {
@@ -74,10 +74,10 @@ namespace Sentinel
     }
 
     /// <summary>
-    /// t holds enrolled rules (checked, green) and m the others. Sorting is ascending by rule name,
-    /// so the two groups mix in the final order.
+    /// tilmeldte holds enrolled rules (checked, green) and mulige the others. Sorting is ascending
+    /// by rule name, so the two groups mix in the final order.
     /// </summary>
-    private void SetSupportRegler(DataRecords m, DataRecords t)
+    private void SetSupportRegler(DataRecords mulige, DataRecords tilmeldte)
     {
       var lv = SupportSynkReglerListView;
       try
@@ -95,7 +95,7 @@ namespace Sentinel
         lv.Columns.Add("Regel navn", 300, HorizontalAlignment.Left);
         lv.Columns.Add("Id", 60, HorizontalAlignment.Left);
 
-        foreach (var r in t)
+        foreach (var r in tilmeldte)
         {
           var regelNavn = r.getData("Navn").asstring;
           var sid = r.getData("S_Id").asint;
@@ -108,7 +108,7 @@ namespace Sentinel
           lv.Items.Add(item);
         }
 
-        foreach (var r in m)
+        foreach (var r in mulige)
         {
           var regelNavn = r.getData("Navn").asstring;
           var sid = r.getData("S_Id").asint;
