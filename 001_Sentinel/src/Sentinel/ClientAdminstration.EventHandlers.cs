@@ -501,7 +501,7 @@ namespace Sentinel {
 
             // A preview is shown only on the view-and-edit tab, with previews switched on and one
             // to three records selected.
-            if (((TabControl)ClientAdministrationTabControl).SelectedTab == VisningOgAendringsTabPage && PreviewRegistreringerCheckBox.Checked && lv.SelectedItems.Count > 0 && lv.SelectedItems.Count < 4) {
+            if (ClientAdministrationTabControl.SelectedTab == VisningOgAendringsTabPage && PreviewRegistreringerCheckBox.Checked && lv.SelectedItems.Count > 0 && lv.SelectedItems.Count < 4) {
                 // Bumping previewId makes Preview drop results that arrive late for an earlier
                 // selection. It also closes the popups built for that selection.
                 NextPreviewId();
@@ -521,7 +521,7 @@ namespace Sentinel {
             } else {
                 // With more than three records selected, the selection is cleared and the user is
                 // told the limit is three.
-                if (((TabControl)ClientAdministrationTabControl).SelectedTab == VisningOgAendringsTabPage && PreviewRegistreringerCheckBox.Checked && lv.SelectedItems.Count > 0) {
+                if (ClientAdministrationTabControl.SelectedTab == VisningOgAendringsTabPage && PreviewRegistreringerCheckBox.Checked && lv.SelectedItems.Count > 0) {
                     lv.SelectedItems.Clear();
 
                     NextPreviewId();

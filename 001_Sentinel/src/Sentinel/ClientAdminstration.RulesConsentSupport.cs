@@ -98,8 +98,7 @@ namespace Sentinel
         foreach (var r in tilmeldte)
         {
           var regelNavn = r.getData("Navn").asstring;
-          var sid = r.getData("S_Id").asint;
-          var regelId = sid.ToString();
+          var regelId = r.getData("S_Id").asint.ToString();
           var item = new ListViewItem(regelNavn);
           item.BackColor = Color.LightGreen;
           item.Checked = true;
@@ -111,8 +110,7 @@ namespace Sentinel
         foreach (var r in mulige)
         {
           var regelNavn = r.getData("Navn").asstring;
-          var sid = r.getData("S_Id").asint;
-          var regelId = sid.ToString();
+          var regelId = r.getData("S_Id").asint.ToString();
           var item = new ListViewItem(regelNavn);
           item.Checked = false;
           item.SubItems.Add(regelId);
