@@ -644,7 +644,7 @@ namespace Sentinel
                 MaxIPtextBox.Text = Props.GetStr(Constants.maxIpAddrPropName, "");
                 ClientIdentifierTextBox.Text = Props.GetStr(Constants.ClientIdentifierPropName, "");
 
-                PopupDelayTextBox.Text = Props.GetStr("PopupDelay", "");
+                PopupDelayTextBox.Text = Props.GetStr(Constants.PopupDelayPropName, "");
 
                 // Called directly so controls that depend on the socket setting match the loaded
                 // value. Assigning Checked raises the handler only when the value actually
@@ -736,13 +736,13 @@ namespace Sentinel
                 if (PopupDelayTextBox.Text == "")
                 {
                     Props.Remove(
-                        "PopupDelay"
+                        Constants.PopupDelayPropName
                         );
                 }
                 else
                 {
                     Props.Add(
-                        "PopupDelay",
+                        Constants.PopupDelayPropName,
                         PopupDelayTextBox.Text
                     );
                 }
