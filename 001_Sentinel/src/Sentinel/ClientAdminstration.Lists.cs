@@ -125,7 +125,7 @@ namespace Sentinel
             }
 		}
         /// <summary>
-        /// Fills the lab values list the same way as setUL does for services, with value and unit
+        /// Fills the lab values list the same way as setUY does for services, with value and unit
         /// columns added.
         /// </summary>
         private void setUL(DataRecords dataRecords)
