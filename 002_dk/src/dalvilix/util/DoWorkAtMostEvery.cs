@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics;
 
-namespace dk.dalvilix.util
+namespace dk.dalvilix.Util
 {
     /// <summary>
     /// Runs an action only if more than minIntervalms has passed since the previous run; the first

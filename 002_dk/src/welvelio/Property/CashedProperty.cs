@@ -1,6 +1,6 @@
 using System;
 using dk.welvelio.Log;
-using dk.dalvilix.util;
+using dk.dalvilix.Util;
 namespace dk.welvelio.Property
 {
     public class CashedProperty<TYPE>
