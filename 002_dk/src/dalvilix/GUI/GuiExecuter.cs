@@ -24,7 +24,7 @@ namespace dk.dalvilix.GUI
         class InvokeForm : Form
         {
             Container components;
-            IGuiExecuterCallback callbck;
+            IGuiExecuterCallback callback;
             bool systemShutdown;
 
             public InvokeForm()
@@ -46,7 +46,7 @@ namespace dk.dalvilix.GUI
 
             public void setCallback(IGuiExecuterCallback obj)
             {
-                callbck = obj;
+                callback = obj;
             }
 
             #region Windows Form Designer generated code
@@ -76,7 +76,7 @@ namespace dk.dalvilix.GUI
                 // While visible, a close request is refused unless the system is ending the
                 // session. The callback hears only about closes that go through.
                 e.Cancel = !systemShutdown && this.Visible;
-                if (!e.Cancel && callbck != null) callbck.closing();
+                if (!e.Cancel && callback != null) callback.closing();
             }
             protected override void WndProc(ref Message m)
             {

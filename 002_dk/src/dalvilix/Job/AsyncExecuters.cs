@@ -45,7 +45,7 @@ namespace dk.dalvilix.Job
 		}
 
 		private static DummyInvokable instance = new DummyInvokable();
-		public static DummyInvokable Ìnstance { get { return instance; } }
+		public static DummyInvokable Instance { get { return instance; } }
 	}
 	#endregion
 	#region Exceptions

@@ -20,8 +20,8 @@ namespace dk.welvelio.Property
 
         }
 
-        public CashedProperty(string key, TYPE def, int refresIntervalms)
-            : this("", key, def, refresIntervalms)
+        public CashedProperty(string key, TYPE def, int refreshIntervalms)
+            : this("", key, def, refreshIntervalms)
         {
 
         }
