@@ -17,7 +17,7 @@ namespace dk.dalvilix.Job
 			// must do ... otherwise Result will not wakeup and 
 			// so no one will fetch this result ...
 			AsyncResEventHandler<T> subscribers;
-			lock(this) { asyncWaitHandle.Set(); subscribers = f; }
+			lock(this) { asyncWaitHandle.Set(); subscribers = finishedHandlers; }
 
 			// Subscribers run on the thread that reports the result.
 			if(null != subscribers) subscribers(this, result, error);
@@ -40,13 +40,13 @@ namespace dk.dalvilix.Job
 			add 
 			{
 				bool isSet;
-				lock(this) { f += value; isSet = asyncWaitHandle.IsSet; }
+				lock(this) { finishedHandlers += value; isSet = asyncWaitHandle.IsSet; }
 				// A subscriber added after completion is called at once, so late subscribers still
 				// get the result.
 				if(isSet)
 					value(this, result, error);	//if result already reported directly call event to new added callback
 			}
-			remove { lock(this) f -= value; }
+			remove { lock(this) finishedHandlers -= value; }
 		}
 
 
@@ -71,7 +71,7 @@ namespace dk.dalvilix.Job
         // IAsyncResult impl end
 
         T result; Exception error;
-        AsyncResEventHandler<T> f;
+        AsyncResEventHandler<T> finishedHandlers;
         LazyManualResetEvent asyncWaitHandle = new LazyManualResetEvent(false);
 	}
 }

@@ -261,18 +261,18 @@ namespace dk.welvelio.Log
             int traceStates = dk.welvelio.Property.Props.TraceStates.GetValue();
             if (traceStates > 0)
             {
-                int windowsThreadId = Thread.CurrentThread.ManagedThreadId;
+                int threadId = Thread.CurrentThread.ManagedThreadId;
                 string logMessage = String.Format("{0} [{1}] [{2}] {3}.{4} {5} {6}",
-                    DateTime.Now.ToString(), "TRACE", windowsThreadId, clazz.Name, method, position, description);
+                    DateTime.Now.ToString(), "TRACE", threadId, clazz.Name, method, position, description);
 
                 Queue<string> queue = null;
                 lock (threadTrace)
                 {
-                    if (!threadTrace.ContainsKey(windowsThreadId))
+                    if (!threadTrace.ContainsKey(threadId))
                     {
-                        threadTrace.Add(windowsThreadId, new Queue<string>());
+                        threadTrace.Add(threadId, new Queue<string>());
                     }
-                    queue = threadTrace[windowsThreadId];
+                    queue = threadTrace[threadId];
                     // Trims before adding so the queue holds at most traceStates entries; the queue
                     // is modified under the dictionary lock, which DumpTraces holds too.
                     while (queue.Count >= traceStates)
