@@ -26,7 +26,7 @@ namespace Sentinel
         public const string PopupDelayPropName = "PopupDelay";
 
         // Misc
-        public const string PerformancePrófilePropName = "PerformanceProfile";
+        public const string PerformanceProfilePropName = "PerformanceProfile";
         public const bool defaultPerformanceProfile = false;
 
         public const string LogUserProjectWarningsPropName = "LogUserProjectWarnings";
@@ -528,10 +528,10 @@ namespace Sentinel
         /// Timeouts in one shared unit. The exchange connection gets the longest, 3600, against 300
         /// for a client and 30 for a test connect.
         /// </summary>
-        public static int defaultDatabaseInitTimout = 120;
+        public static int defaultDatabaseInitTimeout = 120;
         public static int defaultClientConnectTimout = 300;
-        public static int defaultClientTestConnectTimout = 30;
-        public static int defaultExchangeConnectTimout = 3600;
+        public static int defaultClientTestConnectTimeout = 30;
+        public static int defaultExchangeConnectTimeout = 3600;
 
         public static string RetryCommunicatePropName = "RetryCommunicate";
         public static int defaultRetryCommunicate = 30;
@@ -649,7 +649,7 @@ namespace Sentinel
 
 
         public static string sentinelAlivePropName = "SentinelServiceLastAlive";
-        public static string exchngeAlivePropName = "ExchangeServiceLastAlive";
+        public static string exchangeAlivePropName = "ExchangeServiceLastAlive";
         /// <summary>
         /// Text in a sortable date-time layout, used when no alive stamp has been stored yet.
         /// </summary>
@@ -771,7 +771,7 @@ namespace Sentinel
         public static string UpdClientErrornumPropName = "UpdateClientErrornum";
         public static int defaultUpdClientErrornum = 0;
 
-        public static string RestoreDataYdernunrePropName = "RestoreDataYdernumre";
+        public static string RestoreDataYdernumrePropName = "RestoreDataYdernumre";
 
         public static string RestoreDataStartDatoPropName = "RestoreDataStartDato";
 
