@@ -317,7 +317,7 @@ namespace Sentinel
 
                 CreateOrRefreshSender();
                 SetOrUpdateClientIdentifier();
-                keepAliveTimout = Props.GetInt(Constants.keepAliveTimeoutPropName, Constants.defaultkeepAliveTimout);      
+                keepAliveTimout = Props.GetInt(Constants.keepAliveTimeoutPropName, Constants.defaultKeepAliveTimeout);      
 
                 //test om into på sentinelserver 
                 server = Props.GetStr(Constants.localServerHostPropName, "");

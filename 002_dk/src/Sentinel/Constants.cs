@@ -434,7 +434,7 @@ namespace Sentinel
         /// <summary>
         /// The unit is not given here.
         /// </summary>
-        public static int defaultkeepAliveTimout = 5;
+        public static int defaultKeepAliveTimeout = 5;
 
         public static string usedYdernrPropName = "UsedYdernr";
         public static string defaultUsedYdernr = "";
