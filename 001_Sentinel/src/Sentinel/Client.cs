@@ -717,7 +717,7 @@ namespace Sentinel
         /// </summary>
         private int CreateConnectionToServer(ThreadSafeBool cancel, Boolean isreconnect)
         {
-            Int32? clientConnectTimeout = isreconnect ? null : (Int32?)Props.GetInt(Constants.clientConnectTimeoutPropName, Constants.defaultClientConnectTimout);
+            Int32? clientConnectTimeout = isreconnect ? null : (Int32?)Props.GetInt(Constants.clientConnectTimeoutPropName, Constants.defaultClientConnectTimeout);
             Int32 replyCode = 1;
 
             while (!ShouldStop.Value && ClientAdminstration.IsVisible())

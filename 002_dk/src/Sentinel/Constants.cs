@@ -529,7 +529,7 @@ namespace Sentinel
         /// for a client and 30 for a test connect.
         /// </summary>
         public static int defaultDatabaseInitTimeout = 120;
-        public static int defaultClientConnectTimout = 300;
+        public static int defaultClientConnectTimeout = 300;
         public static int defaultClientTestConnectTimeout = 30;
         public static int defaultExchangeConnectTimeout = 3600;
 
@@ -548,7 +548,7 @@ namespace Sentinel
 
         public static string WebServiceCompleteTimeoutPropName = "WebServiceCompleteTimeout";
         /// <summary>
-        /// Named as a timeout. 300000 is 300 × 1000, matching defaultClientConnectTimout if this
+        /// Named as a timeout. 300000 is 300 × 1000, matching defaultClientConnectTimeout if this
         /// one counts milliseconds and that one seconds.
         /// </summary>
         public static int defaultWebServiceCompleteTimeout = 300000;
