@@ -1113,7 +1113,7 @@ namespace Sentinel
                            ydelsestekst};
 
                XmlDocument doc=ComUtil.makeinsert("Ydelse", kolonner, data, false); 
-               ComUtil.setOnBehafeOf(doc,ClientIdentifier);
+               ComUtil.setOnBehalfOf(doc,ClientIdentifier);
 
 
                String xml = doc.OuterXml;
@@ -1141,7 +1141,7 @@ namespace Sentinel
         private IAsyncRes<Int32> in_sletMedicin(string ClientIdentifier, string lokalid)
         {
             XmlDocument doc = ComUtil.makeSimpleDelete("Medicin", "lokalid",lokalid);
-            ComUtil.setOnBehafeOf(doc, ClientIdentifier);
+            ComUtil.setOnBehalfOf(doc, ClientIdentifier);
             string xml = doc.OuterXml;
             return rlsipostCommand<Int32>(xml);
         }
@@ -1151,7 +1151,7 @@ namespace Sentinel
             if (!isEmpty(ClientIdentifier))
             {
                 XmlDocument doc = ComUtil.makeSimpleCommand("Adminstrer", new string[] { "ydernr", "initialer", "cpr", "kontekst" }, new object[] { ydernr, initialer, cpr, kontekst });
-                ComUtil.setOnBehafeOf(doc, ClientIdentifier);
+                ComUtil.setOnBehalfOf(doc, ClientIdentifier);
                 String xml = doc.OuterXml;
                 return rlsipostCommand<Int32>(xml);
             }
@@ -1231,7 +1231,7 @@ namespace Sentinel
                        };
 
             XmlDocument doc = ComUtil.makeinsert("Medicin", kolonner, data, false);
-            ComUtil.setOnBehafeOf(doc, ClientIdentifier);
+            ComUtil.setOnBehalfOf(doc, ClientIdentifier);
 
 
             xml = doc.OuterXml;
@@ -1245,7 +1245,7 @@ namespace Sentinel
             string xml;
 
             XmlDocument doc = ComUtil.makeSimpleCommand("LogUd", new string[] { "ydernr", "initialer" }, new Object[] { ydernr, initialer });
-            ComUtil.setOnBehafeOf(doc, ClientIdentifier);
+            ComUtil.setOnBehalfOf(doc, ClientIdentifier);
 
             xml = doc.OuterXml;
             return rlsipostCommand<Int32>(xml,ServerJobPriority.High,1);
@@ -1256,7 +1256,7 @@ namespace Sentinel
             string xml;
 
             XmlDocument doc = ComUtil.makeSimpleCommand("LogUd", new string[] { "ydernr", "initialer", "logindId"}, new Object[] { ydernr, initialer, logindId});
-            ComUtil.setOnBehafeOf(doc, ClientIdentifier);
+            ComUtil.setOnBehalfOf(doc, ClientIdentifier);
 
             xml = doc.OuterXml;
             return rlsipostCommand<Int32>(xml, ServerJobPriority.High, 1);
@@ -1304,7 +1304,7 @@ namespace Sentinel
                        };
 
             XmlDocument doc = ComUtil.makeinsert("LaboratorieVaerdi", kolonner, data, false);
-            ComUtil.setOnBehafeOf(doc, ClientIdentifier);
+            ComUtil.setOnBehalfOf(doc, ClientIdentifier);
 
 
             String xml = doc.OuterXml;
@@ -1327,7 +1327,7 @@ namespace Sentinel
                         doc.AppendChild(node);
 
                         ComUtil.addDataElement(node, "Version", egenLaegeYdernr);
-                        ComUtil.setOnBehafeOf(doc, ClientIdentifier);
+                        ComUtil.setOnBehalfOf(doc, ClientIdentifier);
                         String cmd = doc.OuterXml;
 
                         rlsipostCommand<Int32>(cmd);
@@ -1383,7 +1383,7 @@ namespace Sentinel
 
             ComUtil.addRecord(doc.DocumentElement, "PatientPopulation", kolonner, data);
 
-            ComUtil.setOnBehafeOf(doc, ClientIdentifier);
+            ComUtil.setOnBehalfOf(doc, ClientIdentifier);
             String xml = doc.OuterXml;
             return rlsipostCommand<Int32>(xml);
         }
@@ -1404,14 +1404,14 @@ namespace Sentinel
         private IAsyncRes<Int32> in_sletDiagnose(string ClientIdentifier, string lokalid)
         {
             XmlDocument doc = ComUtil.makeSimpleDelete("Diagnose", "lokalid",lokalid);
-            ComUtil.setOnBehafeOf(doc, ClientIdentifier);
+            ComUtil.setOnBehalfOf(doc, ClientIdentifier);
             string xml = doc.OuterXml;
             return rlsipostCommand<Int32>(xml);
         }
         private IAsyncRes<Int32> in_sletAnalyse(string ClientIdentifier, string lokalid)
         {
             XmlDocument doc = ComUtil.makeSimpleDelete("LaboratorieVaerdi", "lokalid",lokalid);
-            ComUtil.setOnBehafeOf(doc, ClientIdentifier);
+            ComUtil.setOnBehalfOf(doc, ClientIdentifier);
             string xml = doc.OuterXml;
             return rlsipostCommand<Int32>(xml);
         }
@@ -1430,7 +1430,7 @@ namespace Sentinel
                         doc.AppendChild(node);
 
                         ComUtil.addDataElement(node,"Version",cpr);
-                        ComUtil.setOnBehafeOf(doc,ClientIdentifier);
+                        ComUtil.setOnBehalfOf(doc,ClientIdentifier);
                         String cmd=doc.OuterXml;
 
                         rlsipostCommand<Object>(cmd);
@@ -1468,7 +1468,7 @@ namespace Sentinel
                        };
 
             XmlDocument doc = ComUtil.makeinsert("Diagnose", kolonner, data, false);
-            ComUtil.setOnBehafeOf(doc, ClientIdentifier);
+            ComUtil.setOnBehalfOf(doc, ClientIdentifier);
 
 
             xml = doc.OuterXml;
@@ -1486,7 +1486,7 @@ namespace Sentinel
             string xml;
 
             XmlDocument doc = ComUtil.makeSimpleCommand("LogInd", new String[] { "ydernr", "initialer" }, new Object[] { ydernr, initialer });
-            ComUtil.setOnBehafeOf(doc, ClientIdentifier); 
+            ComUtil.setOnBehalfOf(doc, ClientIdentifier); 
 
             xml = doc.OuterXml;
 
@@ -1499,7 +1499,7 @@ namespace Sentinel
             string xml;
 
             XmlDocument doc = ComUtil.makeSimpleCommand("LogInd", new String[] { "ydernr", "initialer", "logindid" }, new Object[] { ydernr, initialer, logindId });
-            ComUtil.setOnBehafeOf(doc, ClientIdentifier);
+            ComUtil.setOnBehalfOf(doc, ClientIdentifier);
 
             xml = doc.OuterXml;
 
@@ -1545,7 +1545,7 @@ namespace Sentinel
 
                 XmlDocument doc = ComUtil.makeSimpleCommand("indsaetPost", new String[] { "lokalid", "ydernr", "initialer", "udgaaende", "frafil", "paaserver", "sletefterimport", "postellerfilnavn" },
                     new Object[] { lokalid, ydernr, initialer, udgaaende, fraFil, paaServer, sletEfterImport, postEllerFilNavn });
-                ComUtil.setOnBehafeOf(doc, ClientIdentifier);
+                ComUtil.setOnBehalfOf(doc, ClientIdentifier);
                 String xml = doc.OuterXml;
                 return rlsipostCommand<Int32>(xml);
             }
@@ -1559,7 +1559,7 @@ namespace Sentinel
         public IAsyncRes<Int32> in_sletPost(String ClientIdentifier, String lokalid)
         {
             XmlDocument doc = ComUtil.makeSimpleDelete("ElektroniskPost", "lokalid", lokalid);
-            ComUtil.setOnBehafeOf(doc,ClientIdentifier);
+            ComUtil.setOnBehalfOf(doc,ClientIdentifier);
             string xml = doc.OuterXml;
             return rlsipostCommand<Int32>(xml);
         }
@@ -1607,7 +1607,7 @@ namespace Sentinel
                        };
 
             XmlDocument doc = ComUtil.makeinsert("Haendelse", kolonner, data, false);
-            ComUtil.setOnBehafeOf(doc, ClientIdentifier);
+            ComUtil.setOnBehalfOf(doc, ClientIdentifier);
 
 
             xml = doc.OuterXml;
@@ -1644,7 +1644,7 @@ namespace Sentinel
                            ydelsestekst};
 
                XmlDocument doc = ComUtil.makeinsert("Ydelse", kolonner, data, false);
-               ComUtil.setOnBehafeOf(doc, ClientIdentifier);
+               ComUtil.setOnBehalfOf(doc, ClientIdentifier);
 
 
                String xml = doc.OuterXml;
@@ -1715,7 +1715,7 @@ namespace Sentinel
                        };
 
             XmlDocument doc = ComUtil.makeinsert("Medicin", kolonner, data, false);
-            ComUtil.setOnBehafeOf(doc, ClientIdentifier);
+            ComUtil.setOnBehalfOf(doc, ClientIdentifier);
 
 
             var xml = doc.OuterXml;
@@ -1772,7 +1772,7 @@ namespace Sentinel
                        };
 
             XmlDocument doc = ComUtil.makeinsert("LaboratorieVaerdi", kolonner, data, false);
-            ComUtil.setOnBehafeOf(doc, ClientIdentifier);
+            ComUtil.setOnBehalfOf(doc, ClientIdentifier);
 
 
             String xml = doc.OuterXml;
@@ -1812,7 +1812,7 @@ namespace Sentinel
                        };
 
             XmlDocument doc = ComUtil.makeinsert("Diagnose", kolonner, data, false);
-            ComUtil.setOnBehafeOf(doc, ClientIdentifier);
+            ComUtil.setOnBehalfOf(doc, ClientIdentifier);
 
 
             String xml = doc.OuterXml;
@@ -1863,7 +1863,7 @@ namespace Sentinel
                        };
 
             XmlDocument doc = ComUtil.makeinsert("Diagnose", kolonner, data, false);
-            ComUtil.setOnBehafeOf(doc, ClientIdentifier);
+            ComUtil.setOnBehalfOf(doc, ClientIdentifier);
 
             var xml = doc.OuterXml;
 
@@ -2147,7 +2147,7 @@ namespace Sentinel
 
             ComUtil.addRecord(doc.DocumentElement, "PatientPopulation", kolonner, data);
 
-            ComUtil.setOnBehafeOf(doc, ClientIdentifier);
+            ComUtil.setOnBehalfOf(doc, ClientIdentifier);
             String xml = doc.OuterXml;
             return rlsipostCommand<Int32>(xml);
         }
@@ -2217,7 +2217,7 @@ namespace Sentinel
                        };
 
             XmlDocument doc = ComUtil.makeinsert("LaboratorieVaerdi", kolonner, data, false);
-            ComUtil.setOnBehafeOf(doc, ClientIdentifier);
+            ComUtil.setOnBehalfOf(doc, ClientIdentifier);
 
 
             String xml = doc.OuterXml;
@@ -2292,7 +2292,7 @@ namespace Sentinel
                        };
 
             XmlDocument doc = ComUtil.makeinsert("Medicin", kolonner, data, false);
-            ComUtil.setOnBehafeOf(doc, ClientIdentifier);
+            ComUtil.setOnBehalfOf(doc, ClientIdentifier);
 
 
             var xml = doc.OuterXml;
@@ -2358,7 +2358,7 @@ namespace Sentinel
                        };
 
             XmlDocument doc = ComUtil.makeinsert("Diagnose", kolonner, data, false);
-            ComUtil.setOnBehafeOf(doc, ClientIdentifier);
+            ComUtil.setOnBehalfOf(doc, ClientIdentifier);
 
 
             var xml = doc.OuterXml;
@@ -2405,7 +2405,7 @@ namespace Sentinel
                            ydelsestekst};
 
                XmlDocument doc = ComUtil.makeinsert("Ydelse", kolonner, data, false);
-               ComUtil.setOnBehafeOf(doc, ClientIdentifier);
+               ComUtil.setOnBehalfOf(doc, ClientIdentifier);
 
 
                String xml = doc.OuterXml;
@@ -2453,7 +2453,7 @@ namespace Sentinel
                        };
 
             XmlDocument doc = ComUtil.makeinsert("Haendelse", kolonner, data, false);
-            ComUtil.setOnBehafeOf(doc, ClientIdentifier);
+            ComUtil.setOnBehalfOf(doc, ClientIdentifier);
 
 
             String xml = doc.OuterXml;
@@ -2530,7 +2530,7 @@ namespace Sentinel
                        };
 
             XmlDocument doc = ComUtil.makeinsert("LaboratorieVaerdi", kolonner, data, false);
-            ComUtil.setOnBehafeOf(doc, ClientIdentifier);
+            ComUtil.setOnBehalfOf(doc, ClientIdentifier);
 
 
             String xml = doc.OuterXml;
@@ -3515,7 +3515,7 @@ namespace Sentinel
                        };
 
             XmlDocument doc = ComUtil.makeinsert("LaboratorieVaerdi", kolonner, data, false);
-            ComUtil.setOnBehafeOf(doc, ClientIdentifier);
+            ComUtil.setOnBehalfOf(doc, ClientIdentifier);
 
 
             String xml = doc.OuterXml;
@@ -3689,7 +3689,7 @@ namespace Sentinel
             if (ServerKommando || (ClientKommando && !String.IsNullOrEmpty(ClientIdentifier)))
             {
                 var doc = ComUtil.makeSimpleCommand("udfoerkommando", new String[] { "interfacetoken", "ydernr", "initialer", "egenlaegeydernr", "egenlaegeinitialer", "cpr", "kommandokode" }, new Object[] { interfaceToken, ydernr, initialer, egenlaegeydernr, egenlaegeinitialer, cpr, kommandoKode });
-                if (!ServerKommando) ComUtil.setOnBehafeOf(doc, ClientIdentifier);
+                if (!ServerKommando) ComUtil.setOnBehalfOf(doc, ClientIdentifier);
                 String xml = doc.OuterXml;
                 rlsipostCommand<Int32>(xml);
                 return 0;

@@ -72,7 +72,7 @@ namespace dk.dalvilix.Util
 			return doc;
 		}
 
-		public static void setOnBehafeOf(XmlDocument doc, string clientIdentifier)
+		public static void setOnBehalfOf(XmlDocument doc, string clientIdentifier)
 		{
 			if(!string.IsNullOrEmpty(clientIdentifier))
 				doc.DocumentElement.SetAttribute(OnBehalfOfAttribute, clientIdentifier);
