@@ -656,7 +656,7 @@ namespace Sentinel
              * Lokalt listen channel potr minus een
              */
 
-            HttpChannel MULTIchannel_loc = ChannelUtil.createHttpSoupChannel(null, clientport - 1, clientIPAddress != null ? clientIPAddress.ToString() : null, false, null);
+            HttpChannel MULTIchannel_loc = ChannelUtil.createHttpSoapChannel(null, clientport - 1, clientIPAddress != null ? clientIPAddress.ToString() : null, false, null);
             ChannelServices.RegisterChannel(MULTIchannel_loc, false);
             MULTIchannels.Add(clientIPAddress ?? IPAddress.Parse("127.0.0.1"), MULTIchannel_loc);
 
@@ -666,7 +666,7 @@ namespace Sentinel
             /***************++
              * Lokalt listen channel med normal port 
              */
-            channel2 = ChannelUtil.createHttpSoupChannel("http2", clientport, "127.0.0.1", false, null);
+            channel2 = ChannelUtil.createHttpSoapChannel("http2", clientport, "127.0.0.1", false, null);
             ChannelServices.RegisterChannel(channel2, false);
             listens = true;
 

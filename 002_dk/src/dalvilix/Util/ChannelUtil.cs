@@ -12,7 +12,7 @@ namespace dk.dalvilix.Util
 		/// server side accepts any type (TypeFilterLevel.Full), as calls carry the client's reply proxy.
 		/// Unless useMachineName, object references name the channel's IP address.
 		/// </summary>
-		public static HttpChannel createHttpSoupChannel(string name, int port, string bindTo, bool useMachineName, IDictionary extraProperties)
+		public static HttpChannel createHttpSoapChannel(string name, int port, string bindTo, bool useMachineName, IDictionary extraProperties)
 		{
 			Hashtable props = new Hashtable { { "port", port }, { "useIpAddress", !useMachineName } };
 			if(name != null) props["name"] = name;
