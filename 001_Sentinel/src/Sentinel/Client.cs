@@ -639,7 +639,7 @@ namespace Sentinel
             {
                 if (minIpAddr == Constants.defaultIpAddr && maxIpAddr == Constants.defaultIpAddr)
                 {
-                    clientIPAddress = dk.dalvilix.Util.IPAddressUtil.GetLocalAddresForBestInterfaceTo(server, false);
+                    clientIPAddress = dk.dalvilix.Util.IPAddressUtil.GetLocalAddressForBestInterfaceTo(server, false);
                     if (clientIPAddress == null)
                         Logs.doTryLog("GetLocalAddresForBestInterfaceTo(\"" + server + "\") returned null", LogSeverity.Warning);
                 }

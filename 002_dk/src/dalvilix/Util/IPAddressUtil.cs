@@ -12,7 +12,7 @@ namespace dk.dalvilix.Util
 		/// The local address the system routes through to reach host (a UDP connect, which sends
 		/// nothing); null when host cannot be resolved.
 		/// </summary>
-		public static IPAddress GetLocalAddresForBestInterfaceTo(string host, bool ipv6)
+		public static IPAddress GetLocalAddressForBestInterfaceTo(string host, bool ipv6)
 		{
 			IPAddress remote = GetServerIPAddresses(host, ipv6).FirstOrDefault();
 			if(remote == null) return null;
