@@ -157,7 +157,7 @@ namespace Sentinel {
             } else {
                 dk.dalvilix.Util.ListViewItemComparer c = lw.ListViewItemSorter as dk.dalvilix.Util.ListViewItemComparer;
                 if (c.Col == e.Column) {
-                    c.Assending = !c.Assending;
+                    c.Ascending = !c.Ascending;
                 }
                 c.Col = e.Column;
                 lw.Sort();

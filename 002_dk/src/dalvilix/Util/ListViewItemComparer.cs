@@ -5,23 +5,23 @@ using System.Windows.Forms;
 namespace dk.dalvilix.Util
 {
 	/// <summary>
-	/// Sorts ListView items by the text of column Col, ascending unless Assending is false.
+	/// Sorts ListView items by the text of column Col, ascending unless Ascending is false.
 	/// </summary>
 	public class ListViewItemComparer : IComparer
 	{
 		public ListViewItemComparer(int col)
 		{
 			Col = col;
-			Assending = true;
+			Ascending = true;
 		}
 
 		public int Col { get; set; }
-		public bool Assending { get; set; }
+		public bool Ascending { get; set; }
 
 		public int Compare(object x, object y)
 		{
 			int c = string.Compare(Text(x), Text(y), StringComparison.CurrentCulture);
-			return Assending ? c : -c;
+			return Ascending ? c : -c;
 		}
 
 		string Text(object item)
