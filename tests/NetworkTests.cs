@@ -63,7 +63,7 @@ namespace Sentinel.Tests
             public readonly List<string> Events = new List<string>();
             public void Created(BaseTlgClient client) { Events.Add("Created"); }
             public void Connected(BaseTlgClient client) { Events.Add("Connected"); }
-            public void TlgTransfered(BaseTlgClient client, Tlg tlg) { }
+            public void TlgTransferred(BaseTlgClient client, Tlg tlg) { }
             public void TlgReceived(BaseTlgClient client, Tlg tlg) { }
             public void Disconnected(BaseTlgClient client) { Events.Add("Disconnected"); }
             public void Closed(BaseTlgClient client) { Events.Add("Closed"); }

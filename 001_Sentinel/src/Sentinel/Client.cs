@@ -3425,7 +3425,7 @@ namespace Sentinel
             { dk.welvelio.Log.Logs.doTryLog("Connected", LogSeverity.Notice); }
 
         }
-        public void TlgTransfered(dk.welvelio.Sockets.Remoting.BaseTlgClient client, dk.welvelio.Sockets.Remoting.Tlgs.Tlg tlg)
+        public void TlgTransferred(dk.welvelio.Sockets.Remoting.BaseTlgClient client, dk.welvelio.Sockets.Remoting.Tlgs.Tlg tlg)
         {
             if (LogSocketRemoting.GetValue())
             { dk.welvelio.Log.Logs.doTryLog("TlgTransfered", LogSeverity.Notice); }

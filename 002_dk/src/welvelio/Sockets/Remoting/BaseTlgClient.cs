@@ -53,7 +53,7 @@ namespace dk.welvelio.Sockets.Remoting
 					Connect(timeoutMs);
 					tcp.SendTimeout = tcp.ReceiveTimeout = timeoutMs;
 					tlg.Write(tcp.GetStream());
-					service.TlgTransfered(this, tlg);
+					service.TlgTransferred(this, tlg);
 					Tlg answer = Tlg.Read(tcp.GetStream()) ?? throw new SocketException((int)SocketError.ConnectionReset);
 					service.TlgReceived(this, answer);
 					return answer;

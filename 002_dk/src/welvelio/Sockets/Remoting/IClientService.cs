@@ -9,7 +9,7 @@ namespace dk.welvelio.Sockets.Remoting
 	{
 		void Created(BaseTlgClient client);
 		void Connected(BaseTlgClient client);
-		void TlgTransfered(BaseTlgClient client, Tlg tlg);
+		void TlgTransferred(BaseTlgClient client, Tlg tlg);
 		void TlgReceived(BaseTlgClient client, Tlg tlg);
 		void Disconnected(BaseTlgClient client);
 		void Closed(BaseTlgClient client);
