@@ -65,7 +65,7 @@ namespace dk.dalvilix
         }
 
         /// <summary>
-        /// Fills a bobble.
+        /// Fills a speech bubble.
         /// </summary>
         /// <returns>The inner rectangle.</returns>
         /// <param name="graphics">Graphics.</param>
@@ -73,7 +73,7 @@ namespace dk.dalvilix
         /// <param name="r">Rectangle.</param>
         /// <param name="radius">Radius.</param>
         /// <param name="from">From.</param>
-        public static Rectangle FillBobble(Graphics graphics, Brush brush, Rectangle r, int radius, Point from)
+        public static Rectangle FillBubble(Graphics graphics, Brush brush, Rectangle r, int radius, Point from)
         {
             // The tail base is up to 2*width, 40 pixels, wide along the bottom edge.
             const int width = 20;
@@ -118,7 +118,7 @@ namespace dk.dalvilix
         }
 
         /// <summary>
-        /// Draws a bobble.
+        /// Draws a speech bubble.
         /// </summary>
         /// <returns>The inner rectangle.</returns>
         /// <param name="graphics">Graphics.</param>
@@ -126,9 +126,9 @@ namespace dk.dalvilix
         /// <param name="r">Rectangle.</param>
         /// <param name="radius">Radius.</param>
         /// <param name="from">From.</param>
-        public static Rectangle DrawBobble(Graphics graphics, Pen pen, Rectangle r, int radius, Point from)
+        public static Rectangle DrawBubble(Graphics graphics, Pen pen, Rectangle r, int radius, Point from)
         {
-            // Same projection and divide-by-zero rule as FillBobble; here the bottom edge is
+            // Same projection and divide-by-zero rule as FillBubble; here the bottom edge is
             // broken by the two tail sides.
             int d = radius * 2;
             const int width = 20;
