@@ -60,7 +60,7 @@ namespace dk.dalvilix.Status
 			ShowStatus(header, text, click, Color.MistyRose, Color.Empty, Color.Empty, Color.Empty, seconds, false, null);
 		}
 
-		/// <param name="flag">meaning not known from the callers; not used</param>
+		/// <param name="flag">handed on to ShowStatus, which does not use it</param>
 		public static void ShowWarning(string header, string text, int seconds, EventHandler click, bool flag)
 		{
 			ShowStatus(header, text, click, Color.Moccasin, Color.Empty, Color.Empty, Color.Empty, seconds, flag, null);
@@ -69,7 +69,7 @@ namespace dk.dalvilix.Status
 		/// <summary>
 		/// Empty colours keep the defaults. The header is the first, bold line.
 		/// </summary>
-		/// <param name="flag">meaning not known from the callers; not used</param>
+		/// <param name="flag">not used</param>
 		public static void ShowStatus(string header, string text, EventHandler click, Color back, Color fore, Color headerBack, Color headerFore, int seconds, bool flag, Control anchor)
 		{
 			// The anchor belongs to the caller's thread, so its place is read here.
