@@ -48,9 +48,6 @@ namespace Sentinel
         public const string LogImportsPropName = "LogImports";
         public const bool defaultLogImports = false;
 
-        /// <summary>
-        /// Here the key constant has no PropName suffix, unlike its neighbours.
-        /// </summary>
         public const string CheckDBA = "CheckDBA";
         public const bool defaultCheckDBA = false;
 
@@ -228,7 +225,7 @@ namespace Sentinel
         public const int overfoerselsmaadePrProjekt = 2;
 
         /// <summary>
-        /// Communication result codes. comAbort sits at 1000, apart from the 0–4 range.
+        /// Communication result codes.
         /// </summary>
         public const int comOK = 0;
         public const int comError = 1;
@@ -240,8 +237,7 @@ namespace Sentinel
 
 
         /// <summary>
-        /// Check results. 31 and 32 sit next to the warning code 30, and 100 is kept apart for
-        /// ignored data.
+        /// Check result codes.
         /// </summary>
         public const int checkComOk = 10;
         public const int checkComChecking = 20;
@@ -271,7 +267,7 @@ namespace Sentinel
 
         public const string AbonnementFailuresRetryAfterMinPropName = "AbonnementFailuresRetryAfterMin";
         /// <summary>
-        /// In minutes by its name: 1440 = 24 × 60, one day between retries after failures.
+        /// One day (24 × 60 minutes) between retries after failures.
         /// </summary>
         public const int defaultAbonnementFailuresRetryAfterMin = 1440;
 
@@ -292,7 +288,7 @@ namespace Sentinel
 
         public const string TraceStatesPropName = "TraceStates";
         /// <summary>
-        /// An int level, not a bool like the Log flags around it.
+        /// The number of state lines kept per thread for Logs.DumpTraces; 0 keeps none.
         /// </summary>
         public const int defaultTraceStates = 0;
 
@@ -327,9 +323,6 @@ namespace Sentinel
         public static string securityBRDSLogFilePropName = "SecurityBRDSLogFileName";
 
         public static string restoreDataDirNamePropName = "RestoreDataDir";
-        /// <summary>
-        /// Escaped backslash, so the path is c:\RestoreData.
-        /// </summary>
         public static string defaultRestoreDataDir = "c:\\RestoreData";
 
         public static string restoreDataMaxRecordsInFilePropName = "RestoreDataMaxRecords";
@@ -403,8 +396,7 @@ namespace Sentinel
 
         public static string restoreDataRetryCommunicatePropName = "RestoreDataRetryCommunicate";
         /// <summary>
-        /// Up to 30 attempts with 5000 between them, about 150000 of waiting in the wait's own unit
-        /// before giving up.
+        /// Up to 30 attempts, with the wait below between them.
         /// </summary>
         public static int defaultRestoreDataRetryCommunicate = 30;
 
@@ -432,7 +424,7 @@ namespace Sentinel
 
         public static string keepAliveTimeoutPropName = "KeepAliveTimeout";
         /// <summary>
-        /// The unit is not given here.
+        /// In seconds.
         /// </summary>
         public static int defaultKeepAliveTimeout = 5;
 
@@ -469,7 +461,9 @@ namespace Sentinel
 
         public static string ClientIdentifierPropName = "ClientIdentifier";
         /// <summary>
-        /// The default names its pattern as text. What it expands to is decided by the callers.
+        /// A pattern: the client puts its machine name and Windows session id in place of MachineName
+        /// and SessionId (and a Guid, a random number or its IP address in place of Guid, Random and
+        /// IPAddress).
         /// </summary>
         public static string defaultClientIdentifier = "MachineName_SessionId";
 
@@ -525,8 +519,7 @@ namespace Sentinel
         public static string defaultDatabasePassword = "<DATABASE_PASSWORD>";
         public static string defaultDatabaseFilepath = "";
         /// <summary>
-        /// Timeouts in one shared unit. The exchange connection gets the longest, 3600, against 300
-        /// for a client and 30 for a test connect.
+        /// Timeouts; the client reads ClientConnectTimeout as seconds.
         /// </summary>
         public static int defaultDatabaseInitTimeout = 120;
         public static int defaultClientConnectTimeout = 300;
@@ -538,8 +531,7 @@ namespace Sentinel
 
         public static string RetryWaitCommunicatePropName = "RetryWaitCommunicate";
         /// <summary>
-        /// Paired with RetryCommunicate: 30 attempts × 30000 gives 900000 of waiting in the wait's
-        /// unit.
+        /// The wait between the RetryCommunicate attempts.
         /// </summary>
         public static int defaultRetryWaitCommunicate = 30000;
 
@@ -547,10 +539,6 @@ namespace Sentinel
         public static int defaultMaxRecordsToSend = 500;
 
         public static string WebServiceCompleteTimeoutPropName = "WebServiceCompleteTimeout";
-        /// <summary>
-        /// Named as a timeout. 300000 is 300 × 1000, matching defaultClientConnectTimeout if this
-        /// one counts milliseconds and that one seconds.
-        /// </summary>
         public static int defaultWebServiceCompleteTimeout = 300000;
 
         public static string ExtendedLogPropName = "dumpXML";
@@ -561,7 +549,7 @@ namespace Sentinel
 
         public static string UploadIntervalMinPropName = "UploadInterval";
         /// <summary>
-        /// In minutes by its name: 120 means every two hours.
+        /// Every two hours (120 minutes).
         /// </summary>
         public static int defaultUploadIntervalMin = 120;
 
@@ -611,9 +599,6 @@ namespace Sentinel
         public static int defaultSizeOfServerDBPool = 5;
 
         public static string BackupFilenamePatternPropName = "BackupFilenamePattern";
-        /// <summary>
-        /// Escaped path c:\SentinelDB.bck, used as the backup file name pattern.
-        /// </summary>
         public static string defaultBackupFilenamePattern = "c:\\SentinelDB.bck";
 
         public static string AutoBackupPropName = "AutoBackup";
@@ -672,9 +657,6 @@ namespace Sentinel
         public static string defaultUpdateVersionServiceVersion = "0.0.0.0";
 
         public static string updateVersionServiceWaitIntervalPropName = "UpdateVersionServiceInterval";
-        /// <summary>
-        /// Minutes, as the trailing comment says.
-        /// </summary>
         public static int defaultUpdateVersionServiceWaitInterval = 5; // minutes
 
         public static string updateVersionServiceLogFilePropName = "UpdateVersionServiceLogFileName";
@@ -696,9 +678,6 @@ namespace Sentinel
         public static int defaultUpdRetryWaitCommunicate = 5000;
 
         public static string UpdNewZipDirPropName = "UpdateNewZipDir";
-        /// <summary>
-        /// Verbatim string, so the backslashes are literal.
-        /// </summary>
         public static string defaultUpdNewZipDir = @"c:\sentinel\newest";
 
         public static string UpdMaxBackupsPropName = "UpdateLocalBackups";
