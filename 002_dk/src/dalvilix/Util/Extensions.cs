@@ -363,8 +363,8 @@ namespace dk.dalvilix.Util
 
 			foreach (var t in ts)
 			{
-				// HashSet.Add already ignores duplicates, so this check only skips the second
-				// lookup; the first occurrence under the comparer is kept.
+				// HashSet.Add would ignore a duplicate too; the first occurrence under the comparer
+				// is kept.
 				if (!hashSet.Contains(t))
 					hashSet.Add(t);
 			}

@@ -468,8 +468,8 @@ namespace dk.dalvilix.Util
         }
 
         /// <summary>
-        /// Files that fail are logged and end the current folder with false. Subfolders are still
-        /// visited after an earlier subfolder fails, because of the short-circuit on res.
+        /// A file that fails is logged and ends the current folder with false. Once a subfolder fails,
+        /// the short-circuit on res skips the later ones.
         /// </summary>
         public static bool MakeWritableDirectory(string dirname)
         {
