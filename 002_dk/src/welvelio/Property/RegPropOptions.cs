@@ -1,8 +1,5 @@
 namespace dk.welvelio.Property
 {
-	/// <summary>
-	/// Members number from zero in declaration order, so reordering changes their values.
-	/// </summary>
 	public enum RegPropOptions
 	{
 		preferDefault,
