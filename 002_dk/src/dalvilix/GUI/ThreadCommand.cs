@@ -11,8 +11,7 @@ namespace dk.dalvilix.GUI
 
         public ThreadCommandDelegate del()
         {
-            ThreadCommandDelegate d = command;
-            return d;
+            return command;
         }
     }
     public class XmlThreadCommand : ThreadCommand
