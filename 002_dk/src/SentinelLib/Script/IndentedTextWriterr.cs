@@ -1,9 +1,0 @@
-namespace SentinelLib.Script
-{
-    /// <summary>
-    /// An empty placeholder type.
-    /// </summary>
-    class IndentedTextWriterr
-    {
-    }
-}
