@@ -33,11 +33,11 @@ namespace dk.dalvilix.Script.XmlScript
         {
             if (this.Operands.Count != 2)
                 throw new Exception("Equal skal have 2 argumenter");
-            ParserValue target = this[0];
-            ParserValue left = this[1];
-            object lt = target.Get(context);
-            object lf = left.Get(context);
-            return Equal(lt, lf);
+            ParserValue left = this[0];
+            ParserValue right = this[1];
+            object leftValue = left.Get(context);
+            object rightValue = right.Get(context);
+            return Equal(leftValue, rightValue);
         }
         internal override void AsString(IndentedTextWriter w, ToStringOptions options, IDictionary context)
         {
@@ -89,11 +89,11 @@ namespace dk.dalvilix.Script.XmlScript
         {
             if (this.Operands.Count != 2)
                 throw new Exception("> skal have 2 argumenter");
-            ParserValue target = this[0];
-            ParserValue left = this[1];
-            object lt = target.Get(context);
-            object lf = left.Get(context);
-            return GreaterThan(lt, lf);
+            ParserValue left = this[0];
+            ParserValue right = this[1];
+            object leftValue = left.Get(context);
+            object rightValue = right.Get(context);
+            return GreaterThan(leftValue, rightValue);
         }
         internal override void AsString(IndentedTextWriter w, ToStringOptions options, IDictionary context)
         {
@@ -133,11 +133,11 @@ namespace dk.dalvilix.Script.XmlScript
         {
             if (this.Operands.Count != 2)
                 throw new Exception(">= skal have 2 argumenter");
-            ParserValue target = this[0];
-            ParserValue left = this[1];
-            object lt = target.Get(context);
-            object lf = left.Get(context);
-            return GreaterThanEqual(lt, lf);
+            ParserValue left = this[0];
+            ParserValue right = this[1];
+            object leftValue = left.Get(context);
+            object rightValue = right.Get(context);
+            return GreaterThanEqual(leftValue, rightValue);
         }
         internal override void AsString(IndentedTextWriter w, ToStringOptions options, IDictionary context)
         {
@@ -177,11 +177,11 @@ namespace dk.dalvilix.Script.XmlScript
         {
             if (this.Operands.Count != 2)
                 throw new Exception("< skal have 2 argumenter");
-            ParserValue target = this[0];
-            ParserValue left = this[1];
-            object lt = target.Get(context);
-            object lf = left.Get(context);
-            return LessThan(lt, lf);
+            ParserValue left = this[0];
+            ParserValue right = this[1];
+            object leftValue = left.Get(context);
+            object rightValue = right.Get(context);
+            return LessThan(leftValue, rightValue);
         }
         internal override void AsString(IndentedTextWriter w, ToStringOptions options, IDictionary context)
         {
@@ -221,11 +221,11 @@ namespace dk.dalvilix.Script.XmlScript
         {
             if (this.Operands.Count != 2)
                 throw new Exception("<= skal have 2 argumenter");
-            ParserValue target = this[0];
-            ParserValue left = this[1];
-            object lt = target.Get(context);
-            object lf = left.Get(context);
-            return LessThanEqual(lt, lf);
+            ParserValue left = this[0];
+            ParserValue right = this[1];
+            object leftValue = left.Get(context);
+            object rightValue = right.Get(context);
+            return LessThanEqual(leftValue, rightValue);
         }
         internal override void AsString(IndentedTextWriter w, ToStringOptions options, IDictionary context)
         {
@@ -541,9 +541,9 @@ namespace dk.dalvilix.Script.XmlScript
                 throw new Exception("Division skal have 2 argumenter");
             ParserValue dividend = this[0];
             ParserValue divisor = this[1];
-            object lt = dividend.Get(context);
-            object lf = divisor.Get(context);
-            return Division(lt, lf);
+            object dividendValue = dividend.Get(context);
+            object divisorValue = divisor.Get(context);
+            return Division(dividendValue, divisorValue);
         }
         internal override void AsString(IndentedTextWriter w, ToStringOptions options, IDictionary context)
         {
@@ -584,11 +584,11 @@ namespace dk.dalvilix.Script.XmlScript
         {
             if (this.Operands.Count != 2)
                 throw new Exception("Exp skal have 2 argumenter");
-            ParserValue dividend = this[0];
-            ParserValue divisor = this[1];
-            object lt = dividend.Get(context);
-            object lf = divisor.Get(context);
-            return Exponentiation(lt, lf);
+            ParserValue powerBase = this[0];
+            ParserValue exponent = this[1];
+            object baseValue = powerBase.Get(context);
+            object exponentValue = exponent.Get(context);
+            return Exponentiation(baseValue, exponentValue);
         }
         internal override void AsString(IndentedTextWriter w, ToStringOptions options, IDictionary context)
         {
@@ -632,9 +632,9 @@ namespace dk.dalvilix.Script.XmlScript
                 throw new Exception("Modulus skal have 2 argumenter");
             ParserValue dividend = this[0];
             ParserValue divisor = this[1];
-            object lt = dividend.Get(context);
-            object lf = divisor.Get(context);
-            return Modulus(lt, lf);
+            object dividendValue = dividend.Get(context);
+            object divisorValue = divisor.Get(context);
+            return Modulus(dividendValue, divisorValue);
         }
         internal override void AsString(IndentedTextWriter w, ToStringOptions options, IDictionary context)
         {
