@@ -65,11 +65,10 @@ namespace dk.dalvilix.Script.XmlScript
 		/// </summary>
 		protected override object setvalue(object o, IDictionary context)
 		{
-			object o2 = o;
 			object obj = getobject(context);
 			string eventname = geteventname(context);
 			XInstanceEvent xinevt = new XInstanceEvent(obj,eventname) + (Delegate)o;
-			return o2;
+			return o;
 		}
 		internal override void AsString(System.CodeDom.Compiler.IndentedTextWriter w, ToStringOptions options, IDictionary context)
 		{			

@@ -350,7 +350,6 @@ namespace dk.dalvilix.Script.XmlScript
         }
         protected override object getvalue(IDictionary context)
         {
-            object result = null;
             if (this.Operands.Count < 3)
                 throw new Exception("Et For-loop skal mindst have 3 argumenter (initiering,betingelse,incrementering,[eventuelt udførelse]");
             ParserValue initiering = this[0];
@@ -374,7 +373,7 @@ namespace dk.dalvilix.Script.XmlScript
                 incrementering.Get(context);
             }
             // Always returns null; the loop is evaluated only for its side effects.
-            return result;
+            return null;
         }
         internal override void AsString(IndentedTextWriter w, ToStringOptions options, IDictionary context)
         {
@@ -408,7 +407,6 @@ namespace dk.dalvilix.Script.XmlScript
         }
         protected override object getvalue(IDictionary context)
         {
-            object result = null;
             if (this.Operands.Count < 2)
                 throw new Exception("Foreach skal mindst have 2 argumenter (itemname,list, [eventuelt udførelse]");
             ParserValue itemname = this[0];
@@ -446,7 +444,7 @@ namespace dk.dalvilix.Script.XmlScript
                     }
                 }
             // Always returns null; the loop is evaluated only for its side effects.
-            return result;
+            return null;
         }
         internal override void AsString(IndentedTextWriter w, ToStringOptions options, IDictionary context)
         {

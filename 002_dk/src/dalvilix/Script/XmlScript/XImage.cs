@@ -45,8 +45,7 @@ namespace dk.dalvilix.Script.XmlScript
 			// Saving in RawFormat keeps the original encoding, e.g. PNG stays PNG; an image made in
 			// memory has no encoder for its raw format and is saved as PNG.
 			Value.Save(mem, Value.RawFormat.Equals(System.Drawing.Imaging.ImageFormat.MemoryBmp) ? System.Drawing.Imaging.ImageFormat.Png : Value.RawFormat);
-			string str = Convert.ToBase64String(mem.ToArray());
-			yield return str;
+			yield return Convert.ToBase64String(mem.ToArray());
 		}
 	}
 }
