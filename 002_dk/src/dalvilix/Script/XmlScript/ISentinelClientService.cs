@@ -11,9 +11,6 @@ namespace dk.dalvilix.Script.XmlScript
 		                                               String egenlaegeydernr, String egenlaegeinitialer,
 		                                               String cpr, String haendelsesKode, String haendelsesData);
 		
-		/// <summary>
-		/// Ten string arguments in a fixed order; swapping any two still compiles without warning.
-		/// </summary>
 		string GetOneTimeLogin(String service_url, String auth_user, String auth_password,
                                           String healthcare_cpr, String orgid, String orgtype,
                                           String patientcpr, String patientprocess,

@@ -43,8 +43,7 @@ namespace dk.dalvilix.Script.XmlScript
 
         protected override object getvalue(IDictionary context)
         {
-            // Exactly one operand is required; the message is in Danish and says Bool must have
-            // one argument.
+            // Exactly one operand is required.
             if (Operands.Count != 1)
             {
                 throw new Exception("Bool skal have et argument");

@@ -15,10 +15,7 @@ namespace dk.dalvilix.Script.XmlScript
 	/// </summary>
 	public abstract class XConstant<T> : XConstant
 	{ 
-		/// <summary>
-		/// Hides the untyped base member so callers get T directly.
-		/// </summary>
-		public new T Value
+		public T Value
 		{
 			get {
 				return (T)Val;
