@@ -1,9 +1,7 @@
 // Sentinel Client
 
 using System;
-using System.Collections;           // Better get hold of Hashtable class
 using System.Windows.Forms;
-using System.Security.Cryptography;
 
 
 namespace Sentinel
