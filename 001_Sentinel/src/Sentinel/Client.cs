@@ -70,7 +70,7 @@ namespace Sentinel
         private ThreadSafeLong clientStatus = new ThreadSafeLong(1L);
         private Sentinel.Interfaces.SQI.SQIToken serverToken = new Sentinel.Interfaces.SQI.SQIToken("SentinelServer");
         private DateTime lastReplyFromLocalServer = DateTime.MinValue;
-        private int keepAliveTimout = 5;
+        private int keepAliveTimeout = 5;
 
         private Update update;
 
@@ -317,7 +317,7 @@ namespace Sentinel
 
                 CreateOrRefreshSender();
                 SetOrUpdateClientIdentifier();
-                keepAliveTimout = Props.GetInt(Constants.keepAliveTimeoutPropName, Constants.defaultKeepAliveTimeout);      
+                keepAliveTimeout = Props.GetInt(Constants.keepAliveTimeoutPropName, Constants.defaultKeepAliveTimeout);      
 
                 //test om into på sentinelserver 
                 server = Props.GetStr(Constants.localServerHostPropName, "");
@@ -3182,9 +3182,9 @@ namespace Sentinel
         /*************** metoder til at teste forbindelse til serveren ******/
         public void checkConnectionToServer(System.Timers.Timer aTimer)
         {
-            if (keepAliveTimout * 1000 != aTimer.Interval)
+            if (keepAliveTimeout * 1000 != aTimer.Interval)
             {
-                aTimer.Interval = keepAliveTimout * 1000;
+                aTimer.Interval = keepAliveTimeout * 1000;
             }
             sendCheckConnection();
         }
@@ -3241,7 +3241,7 @@ namespace Sentinel
         {
             Int32 currentClientStatus = (int)clientStatus;
             Boolean reply = false;
-            DateTime keepalivetimeoutPassed = DateTime.Now.AddSeconds((-keepAliveTimout*3));
+            DateTime keepalivetimeoutPassed = DateTime.Now.AddSeconds((-keepAliveTimeout*3));
             if (lastReplyFromLocalServer < keepalivetimeoutPassed)
             {
                 reply = true;
