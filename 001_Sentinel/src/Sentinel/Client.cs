@@ -3711,7 +3711,7 @@ namespace Sentinel
             return rlsipostCommand<Int32>(doc.OuterXml);
         }
 
-        protected IAsyncRes<Int32> in_SetGemReduseretInfoILokalDatabase(String ydernr, String initialer, Boolean benytreduceretdata)
+        protected IAsyncRes<Int32> in_SetGemReduceretInfoILokalDatabase(String ydernr, String initialer, Boolean benytreduceretdata)
         {
             var doc = ComUtil.makeSimpleCommand("aendreydernrbenytterreduceretdata", new String[] { "ydernr", "initialer", "benytreduceretdata" }, new Object[] { ydernr, initialer, benytreduceretdata });
             return rlsipostCommand<Int32>(doc.OuterXml);
@@ -3735,9 +3735,9 @@ namespace Sentinel
             return inJobs.AsyncNestedExec<Int32>(() => in_SaetBenytSentinel(ydernr, initialer, benytsentinel));            
         }
 
-        internal IAsyncRes<Int32> SetGemReduseretInfoILokalDatabase(String ydernr, String initialer, Boolean gemreduseretinfo)
+        internal IAsyncRes<Int32> SetGemReduceretInfoILokalDatabase(String ydernr, String initialer, Boolean gemreduceretinfo)
         {
-            return inJobs.AsyncNestedExec<Int32>(() => in_SetGemReduseretInfoILokalDatabase(ydernr, initialer, gemreduseretinfo));            
+            return inJobs.AsyncNestedExec<Int32>(() => in_SetGemReduceretInfoILokalDatabase(ydernr, initialer, gemreduceretinfo));            
         }
 
         internal IAsyncRes<Int32> SaetPraksisOpsaetningUdfoert(String ydernr, String initialer, Boolean udfoert)
@@ -3810,15 +3810,15 @@ namespace Sentinel
         {
             return inJobs.AsyncNestedExec<Int32>(() => in_AendreRegelTilmelding(ydernr, initialer, false, regel_ids));            
         }
-        protected IAsyncRes<Int32> in_GemPrakisSamtykke(String ydernr, String initialer, Boolean samtykke)
+        protected IAsyncRes<Int32> in_GemPraksisSamtykke(String ydernr, String initialer, Boolean samtykke)
         {
             var doc = ComUtil.makeSimpleCommand("gempraksissamtykke", new String[] { "ydernr", "initialer", "samtykke" }, new Object[] { ydernr, initialer, samtykke });
             return rlsipostCommand<Int32>(doc.OuterXml);
         }
 
-        internal IAsyncRes<Int32> GemPrakisSamtykke(String ydernr, String initialer, Boolean samtykke)
+        internal IAsyncRes<Int32> GemPraksisSamtykke(String ydernr, String initialer, Boolean samtykke)
         {
-            return inJobs.AsyncNestedExec<Int32>(() => in_GemPrakisSamtykke(ydernr, initialer, samtykke));
+            return inJobs.AsyncNestedExec<Int32>(() => in_GemPraksisSamtykke(ydernr, initialer, samtykke));
         }
 
         internal IAsyncRes<Int32> StartSynk()

@@ -311,7 +311,7 @@ namespace Sentinel
         var result = MessageBoxEx.ShowWarning(this, "Når dette vælges, gemmes der fremover kun data lokalt relateret til de popups som  praksis tilmeldes. Der vil således fra tilmeldingen til en ny popup eller ved ændring af datagrundlaget for en obligatorisk indberetning gå en rum tid inden sentinel kan forudfylde data for det/de pågældende popups, da der ikke længere er adgang til data registreret før tilmelding og en patient bliver inkluderet.\n\nEr du sikker på at du vil reducere informationen i lokaldatabasen?", "Reduceret information i lokaldatabasen.", MessageBoxButtons.YesNo, MessageBoxDefaultButton.Button2);
         if (DialogResult.Yes == result)
         {
-          client.SetGemReduseretInfoILokalDatabase(Ydernr, Initialer, true);
+          client.SetGemReduceretInfoILokalDatabase(Ydernr, Initialer, true);
         }
       }
     }
@@ -320,7 +320,7 @@ namespace Sentinel
     {
       if (!string.IsNullOrEmpty(Ydernr) && !string.IsNullOrEmpty(Initialer))
       {
-        client.SetGemReduseretInfoILokalDatabase(Ydernr, Initialer, false);
+        client.SetGemReduceretInfoILokalDatabase(Ydernr, Initialer, false);
       }
     }
 
@@ -459,7 +459,7 @@ namespace Sentinel
     {
       if (!string.IsNullOrEmpty(Ydernr) && !string.IsNullOrEmpty(Initialer))
       {
-        client.GemPrakisSamtykke(Ydernr, Initialer, true);
+        client.GemPraksisSamtykke(Ydernr, Initialer, true);
       }
     }
 
