@@ -104,11 +104,11 @@ namespace Client
         public void RefreshCurrentProjets(List<SentinelProjectType> newprojects)
         {
 
-            Dictionary<string, SentinelProjectType> newcurrentprojets = newprojects.ToDictionary(p => p.ProjectName);
+            Dictionary<string, SentinelProjectType> newcurrentprojects = newprojects.ToDictionary(p => p.ProjectName);
 
             var addprojects = newprojects.Where(p => !_CurrentProjects.ContainsKey(p.ProjectName)).ToList();
             // Built into a list before the loop because RemoveProject changes _CurrentProjects.
-            var removeprojects = _CurrentProjects.Values.ToList().Where(p => !newcurrentprojets.ContainsKey(p.ProjectName)).ToList();
+            var removeprojects = _CurrentProjects.Values.ToList().Where(p => !newcurrentprojects.ContainsKey(p.ProjectName)).ToList();
 
             foreach (var project in addprojects)
                 AddProject(project);
