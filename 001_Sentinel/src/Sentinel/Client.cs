@@ -1030,8 +1030,7 @@ namespace Sentinel
                 {
                     xml = dk.dalvilix.Util.Zip.ToZippedBase64Command(xml, 9000);
                     xml = dk.dalvilix.Cryptography.CryptUtils.Encrypt(xml);
-                    T aa = (T)(Object)rlsi.sendCommand(sender, xml);
-                    return aa;
+                    return (T)(Object)rlsi.sendCommand(sender, xml);
                 }
                 catch (Exception e)
                 {
@@ -1074,8 +1073,7 @@ namespace Sentinel
                 {                    
                     xml = dk.dalvilix.Util.Zip.ToZippedBase64Command(xml, 9000);
                     xml = dk.dalvilix.Cryptography.CryptUtils.Encrypt(xml);
-                    T aa = (T)(Object)rlsi.postCommand(sender, xml);
-                    return aa;
+                    return (T)(Object)rlsi.postCommand(sender, xml);
                 }
 
                 catch (Exception e)
@@ -1335,7 +1333,7 @@ namespace Sentinel
 
                     return in_indsaetStamdata(ClientIdentifier, version, cpr, fornavn, efternavn, egenLaegeYdernr, amtsKode, false);
                 }
-                else return new ConstantAsyncRes<Int32>((Int32)0);
+                else return new ConstantAsyncRes<Int32>(0);
             }
         }
 
@@ -1399,7 +1397,7 @@ namespace Sentinel
                     stamdata[version] = new HashSet<string>();
                 }
             }
-            return new ConstantAsyncRes<Int32>((Int32)0);
+            return new ConstantAsyncRes<Int32>(0);
         }
         private IAsyncRes<Int32> in_sletDiagnose(string ClientIdentifier, string lokalid)
         {
@@ -1437,7 +1435,7 @@ namespace Sentinel
                     }
                 }
                 stamdata.Remove(version);
-                return new ConstantAsyncRes<Int32>((Int32)0);
+                return new ConstantAsyncRes<Int32>(0);
             }
         }
 
