@@ -330,7 +330,7 @@ namespace Sentinel
             }
             catch (Exception e2)
             {
-                clientStatus.Value=1;
+                clientStatus.Value=Constants.comError;
                 clientStatusText = "Alvorlig fejl i opstart af Sentinel klient: " + e2.ToString();
                 Logs.doTryLog("Alvorlig fejl i opstart af klient: " + e2.ToString(), LogSeverity.Error);
 
@@ -409,7 +409,7 @@ namespace Sentinel
                     }
                     catch (Exception e2)
                     {
-                        clientStatus.Value = 1;
+                        clientStatus.Value = Constants.comError;
                         clientStatusText = "Alvorlig fejl i opstart af Sentinel klient: " + e2.ToString();
                         Logs.doTryLog("Alvorlig fejl i opstart af klient: " + e2.ToString(), LogSeverity.Error);
                         dk.dalvilix.Status.StatusPopup.ShowError(
@@ -427,7 +427,7 @@ namespace Sentinel
             bool rv = false;
             try
             {               
-                clientStatus.Value = 4;
+                clientStatus.Value = Constants.comConnecting;
                 clientStatusText = "Etablerer forbindelse til server";
                 if (cancel.Value)
                     return;
@@ -468,13 +468,13 @@ namespace Sentinel
                 if (cancel.Value)
                     return;
 
-                if (replyCode == 3)
+                if (replyCode == Constants.ComErrorNotReg)
                 {
-                    clientStatus.Value = 3;
+                    clientStatus.Value = Constants.ComErrorNotReg;
                     clientStatusText = "Sentinelklienten er ikke registreret i serveren";
                 }
                 else
-                    if (replyCode == 0)
+                    if (replyCode == Constants.comOK)
                     {
                         update = new Update(this);
                         update.UpdateSentinel();
@@ -482,7 +482,7 @@ namespace Sentinel
                         clientRegistered = true;
                         CreateRemoteLogAndProperties();
 
-                        clientStatus.Value = 20;
+                        clientStatus.Value = Constants.checkComChecking;
                         clientStatusText = "Sentinelklienten er startet";
                         dk.dalvilix.Status.StatusPopup.ShowInformation("Information", "Sentinelklienten er startet" );
                         Logs.doTryLog("Klienten " + ThisClientIdentifier + " er startet og lytter paa port " + clientport, LogSeverity.Information);
@@ -491,12 +491,12 @@ namespace Sentinel
                     else
                         if (isreconnect)
                         {
-                            clientStatus.Value = 1;
+                            clientStatus.Value = Constants.comError;
                             clientStatusText = "Kan ikke kommunikere med Lokal Server";
                         }
-                        else if (replyCode == 1)
+                        else if (replyCode == Constants.comError)
                         {
-                            clientStatus.Value = 1;
+                            clientStatus.Value = Constants.comError;
                             clientStatusText = "Kan ikke kommunikere med Lokal Server";
                             Logs.doTryLog("Kan ikke kommunikere med Lokal Server", LogSeverity.Error);
                             dk.dalvilix.Status.StatusPopup.ShowError(
@@ -505,7 +505,7 @@ namespace Sentinel
                         }
                         else
                         {
-                            clientStatus.Value = 2;
+                            clientStatus.Value = Constants.comErrorToClient;
                             clientStatusText = "Lokal Server kan ikke se Sentinel klient";
                             Logs.doTryLog("Lokal Server kan ikke se klient", LogSeverity.Error);
                             dk.dalvilix.Status.StatusPopup.ShowError(
@@ -544,7 +544,7 @@ namespace Sentinel
             }
             catch (Exception e2)
             {
-                clientStatus.Value=1;
+                clientStatus.Value=Constants.comError;
                 clientStatusText = "Alvorlig fejl i opstart af Sentinel klient: " + e2.ToString();
                 Logs.doTryLog("Alvorlig fejl i opstart af klient: " + e2.ToString(), LogSeverity.Error);
                 dk.dalvilix.Status.StatusPopup.ShowError(
@@ -718,7 +718,7 @@ namespace Sentinel
         private int CreateConnectionToServer(ThreadSafeBool cancel, Boolean isreconnect)
         {
             Int32? clientConnectTimeout = isreconnect ? null : (Int32?)Props.GetInt(Constants.clientConnectTimeoutPropName, Constants.defaultClientConnectTimeout);
-            Int32 replyCode = 1;
+            Int32 replyCode = Constants.comError;
 
             while (!ShouldStop.Value && ClientAdminstration.IsVisible())
             {
@@ -737,20 +737,20 @@ namespace Sentinel
             while (!ShouldStop.Value && (stopAt == null || DateTime.Now < stopAt) && !ClientAdminstration.IsVisible())
             {
                 if (cancel.Value)
-                    return 1000;
+                    return Constants.comAbort;
                 if (rlsi == null)
                     CreateOrRefreshRLSI();
                 if (rlsi != null)
                     replyCode = RegisterClient();
                 if (cancel.Value)
-                    return 1000;
+                    return Constants.comAbort;
 
 
-                if (replyCode == 0)
+                if (replyCode == Constants.comOK)
                 {
                     stopAt = DateTime.MinValue; /* vi er igang. stop */
                 }
-                else if (replyCode == 1)
+                else if (replyCode == Constants.comError)
                 {
                     if (stopAt != null)
                     {
@@ -773,7 +773,7 @@ namespace Sentinel
                 else
                 {
                     if (clientConnectTimeout == null)
-                        return 1;
+                        return Constants.comError;
                     else
                         stopAt = DateTime.MinValue; /* stop pga fejl */
                 }
@@ -3202,7 +3202,7 @@ namespace Sentinel
                 catch (Exception e)
                 {
                     dk.welvelio.Log.Logs.doTryLog("Klient::sendCheckConnection --> " + e.ToString(), LogSeverity.Error);
-                    clientStatus.Value=1;
+                    clientStatus.Value=Constants.comError;
                 }
 
             }
@@ -3223,15 +3223,15 @@ namespace Sentinel
                 ((IAsyncEvent<Int32>)rlsipostCommand<Int32>(doc.OuterXml, ServerJobPriority.High, 1)).finished += (s, r, e) =>
                 {
                     if (e != null)
-                        clientStatus.Value = 1;
-                    else if (r == 1)
-                        clientStatus.Value = 1;
+                        clientStatus.Value = Constants.comError;
+                    else if (r == Constants.comError)
+                        clientStatus.Value = Constants.comError;
 
                     sendingKeepAlive.Value = false;
                 };
             }
             else if( sendingKeepAliveStart.AddSeconds(20)<DateTime.Now)
-                clientStatus.Value = 1;
+                clientStatus.Value = Constants.comError;
 
         }
 
@@ -3246,26 +3246,26 @@ namespace Sentinel
             }
             switch( currentClientStatus )
             {
-                case 4:
+                case Constants.comConnecting:
                     clientStatusText = "Opretter forbindelse til server";                    
                     break;
 
                 case 0:
                     clientStatusText = "Ukendt klient status!";
-                    currentClientStatus = 30;
+                    currentClientStatus = Constants.checkComWarning;
                     break;
 
 
-                case 1:
+                case Constants.comError:
                     clientStatusText = "Alvorlig fejl, ingen forbindelse til Sentinel Lokal Server!";
                     Logs.doTryLog("Alvorlig fejl i klient: Ingen forbindelse til Sentinel Lokal Server", LogSeverity.Error);
                     break;
 
-                case 3:
+                case Constants.ComErrorNotReg:
                     clientStatusText = "Klient ikke registreret hos Sentinel Lokal Server!";
                     break;
 
-                case 31:
+                case Constants.checkComNoUsers:
                     if (reply)
                     {
                         clientStatusText = "Ingen popup vil fremkomme, da Sentinel Lokal Server IKKE kan se Sentinelklienten!";
@@ -3274,24 +3274,24 @@ namespace Sentinel
                     {
                         clientStatusText = "Ingen popup vil fremkomme, da der ikke er logget bruger paa Sentinelklienten!";
                     }
-                    currentClientStatus = 30;
+                    currentClientStatus = Constants.checkComWarning;
                     break;
 
-                case 100:
+                case Constants.checkComDataIgnored:
                     clientStatusText = "Datafangst er aktivt slået fra, så data bliver blokkeret og der behandles og gemmes derfor ingen data!";
-                    currentClientStatus = 32;
+                    currentClientStatus = Constants.checkComTurnedOff;
                     break;
 
-                case 20:
+                case Constants.checkComChecking:
                     clientStatusText = "Sentinelklienten checker forbindelsen til Sentinel Lokal Server!";
-                    currentClientStatus = 30;
+                    currentClientStatus = Constants.checkComWarning;
                     break;
 
-                case 10:
+                case Constants.checkComOk:
                     if (reply)
                     {                        
                         clientStatusText = "Ingen popup vil fremkomme, da Sentinel Lokal Server IKKE kan se Sentinelklienten!";
-                        currentClientStatus = 30;                        
+                        currentClientStatus = Constants.checkComWarning;                        
                     }
                     else
                     {
@@ -3301,7 +3301,7 @@ namespace Sentinel
 
                 default:                                      
                     clientStatusText = "Ukendt check status?";
-                    currentClientStatus = 30;                    
+                    currentClientStatus = Constants.checkComWarning;                    
                     break;
 
             }
@@ -3319,9 +3319,9 @@ namespace Sentinel
             // The result is kept apart: a keep-alive reply may set clientStatus while the remote log is set up.
             Int32 status = RegisterClient();
             clientStatus.Value = status;
-            if (status == 0)
+            if (status == Constants.comOK)
             {
-                clientStatus.Value = status = 20;
+                clientStatus.Value = status = Constants.checkComChecking;
                 CreateRemoteLogAndProperties();                				
             }
 
