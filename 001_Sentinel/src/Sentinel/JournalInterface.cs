@@ -169,8 +169,8 @@ namespace Sentinel
 		}
 
 		/// <summary>
-		/// _operator is an Int32 passed through as it is. Its values are defined by Client, not
-		/// here.
+		/// _operator is an Int32 passed through as it is; Client stores it in the _operator column
+		/// of LaboratorieVaerdi.
 		/// </summary>
 		public int indsaetAnalyse2(String ClientIdentifier, String lokalid, String ydernr, String initialer, String egenlaegeydernr, String egenlaegeinitialer, String cpr, String kode, String kodeansvarlig, 
 			String kodebetydning, Int32 _operator, String vaerdi, String enhed, String refFra, String refTil, String refText, String abnorm )
@@ -292,8 +292,8 @@ namespace Sentinel
 
 		
 		/// <summary>
-		/// Returns Client's string as it is. timeout is forwarded without a range check, so zero or
-		/// negative values are handled, if at all, by Client.
+		/// Returns Client's string as it is. timeout is the wait for the answer in milliseconds and
+		/// is forwarded without a range check.
 		/// </summary>
 		public string hentData(string interfaceToken, string ClientIdentifier, String ydernr, String initialer,String egenlaegeydernr, String egenlaegeinitialer, String cpr, string forespoergselsKode, Int32 timeout)
 		{
@@ -321,8 +321,8 @@ namespace Sentinel
 		}
 
 		/// <summary>
-		/// Returns Int32, like the other command-style calls, and leaves the meaning of
-		/// kommandoKode to Client.
+		/// Returns Int32, like the other command-style calls. kommandoKode is a command token that
+		/// Client sends to the server or runs in the client itself.
 		/// </summary>
 		public Int32 udfoerKommando(string interfaceToken, string ClientIdentifier, String ydernr, String initialer,String egenlaegeydernr, String egenlaegeinitialer, String cpr, string kommandoKode)
 		{
